@@ -1,0 +1,35 @@
+using System.Runtime.InteropServices;
+
+namespace LicensingManagerService
+{
+    /// <summary>
+    /// Numbers match the Win32 SERVICE_STATUS current-state values and start at 1, so none of them
+    /// is zero.
+    /// </summary>
+    public enum ServiceState
+    {
+        SERVICE_STOPPED = 0x00000001,
+        SERVICE_START_PENDING = 0x00000002,
+        SERVICE_STOP_PENDING = 0x00000003,
+        SERVICE_RUNNING = 0x00000004,
+        SERVICE_CONTINUE_PENDING = 0x00000005,
+        SERVICE_PAUSE_PENDING = 0x00000006,
+        SERVICE_PAUSED = 0x00000007,
+    }
+
+    /// <summary>
+    /// Sequential layout of seven 32-bit fields (28 bytes) to match the native SERVICE_STATUS.
+    /// Field order must not change.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct ServiceStatus
+    {
+        public int dwServiceType;
+        public ServiceState dwCurrentState;
+        public int dwControlsAccepted;
+        public int dwWin32ExitCode;
+        public int dwServiceSpecificExitCode;
+        public int dwCheckPoint;
+        public int dwWaitHint;
+    };
+}

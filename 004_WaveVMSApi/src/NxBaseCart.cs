@@ -1,0 +1,19 @@
+namespace WaveVMSApi
+{
+    /// <summary>
+    /// Object type entry; attributes stays null when absent.
+    /// </summary>
+    public class NxBaseCart
+    {
+        public Attribute6[] attributes { get; set; }
+        public string id { get; set; }
+        public string name { get; set; }
+    }
+
+    public class Attribute6
+    {
+        public string name { get; set; }
+        public string subtype { get; set; }
+        public string type { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace WaveVMSApi
+{
+    /// <summary>
+    /// Engine reference; engineId ties the entry to an analytics engine.
+    /// </summary>
+    public class Scope145
+    {
+        public string engineId { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Net.Http;
+using System.Net.Http.Headers;
+using Newtonsoft.Json;
+namespace WaveVMSApi
+{
+    /// <summary>
+    /// Holds just the engine id for one scope entry of this object type.
+    /// </summary>
+    public class Scope152
+    {
+        public string engineId { get; set; }
+    }
+}
