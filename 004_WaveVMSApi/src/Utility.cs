@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json;
+
+namespace WaveVMSApi
+{
+    /// <summary>
+    /// JSON, time and version helpers of the clients and the plug-in.
+    /// </summary>
+    public static class Utility
+    {
+        public static T FromJson<T>(string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+
+        public static string ToJson<T>(T value)
+        {
+            return JsonConvert.SerializeObject(value);
+        }
+
+        public static long LocalDateTimeToUtcMs(DateTime dt)
+        {
+            return new DateTimeOffset(dt.ToUniversalTime()).ToUnixTimeMilliseconds();
+        }
+
+        public static DateTime UtcMsToUtcDateTime(long ms)
+        {
+            return DateTimeOffset.FromUnixTimeMilliseconds(ms).UtcDateTime;
+        }
+
+        /// <summary>
+        /// "5.1.0.37133" gives { "5", "1", "0", "37133" }.
+        /// </summary>
+        public static string[] GetVersionFromVersionString(string version)
+        {
+            return (version ?? "").Split('.').Where(x => x.Length > 0).ToArray();
+        }
+
+        /// <summary>
+        /// The first dotted version number in a Server header, for example "5.1.0.37133" from
+        /// "VMS/5.1.0.37133 (vendor)"; empty when there is none.
+        /// </summary>
+        public static string GetVersionFromHeaderServer(string server)
+        {
+            Match match = Regex.Match(server ?? "", @"\d+(\.\d+)+");
+            return match.Success ? match.Value : "";
+        }
+    }
+}
