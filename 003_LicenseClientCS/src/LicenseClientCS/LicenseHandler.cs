@@ -620,7 +620,7 @@ namespace LicenseClientCS
         /// <param name="fileModel">license file json model</param>
         /// <param name="systemInfos">fingerprint information of device</param>
         /// <returns>ture for success</returns>
-        static bool LicenseFileModelValidationEx(LicenseFileModel fileModel, IEnumerable<NameParameter> systemInfos
+        internal static bool LicenseFileModelValidationEx(LicenseFileModel fileModel, IEnumerable<NameParameter> systemInfos
             , out LicenseDecodeInfo licenseDecodeInfo, out RequestCodeModel requestCodeModel, out ActiveCodeDecodeInfo activeCodeDecodeInfo)
         {
             LicenseHelper helper = new LicenseHelper();

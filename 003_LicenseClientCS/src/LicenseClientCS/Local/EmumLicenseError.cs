@@ -86,6 +86,10 @@ namespace LicenseClientCS.Local
         TheLicenseKeyDoesNotExist = 685,
         InvalidActivationState = 719,
         TheLicenseRoleAlreadyExists = 857,
-        SpecifyValidActivationCode = 1143
+        SpecifyValidActivationCode = 1143,
+        // Names of LicenseMasterFile's checks for the codes above.
+        ResponseTypeMustBeReqResp = TheRequestCodeIsNotValid,
+        ActivationCodeWasDecodingFail = SpecifyValidActivationCode,
+        TriggerCodeAndSignedActivationCodeDoNotMatch = NoProductAvailable
     }
 }

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Timers;
-using QUARIRIA.ZallaRio.Utility;
 using LicenseClientCS.Local;
-using WaveVmsCs.Serialize;
 
 namespace LicenseWebAPI.Controllers.Models
 {
