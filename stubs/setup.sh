@@ -16,3 +16,6 @@ key.SetValue("CurrentMajorVersionNumber", 10, Microsoft.Win32.RegistryValueKind.
 key.SetValue("CurrentMinorVersionNumber", 0, Microsoft.Win32.RegistryValueKind.DWord);
 key.SetValue("CurrentBuildNumber", "19045");
 key.Close();'
+
+# Native stand-ins: the Windows API (stubs/WinApi), copied beside the programs by their builds.
+gcc -shared -fPIC -O2 -o stubs/WinApi/libwinapi.so stubs/WinApi/winapi.c -ldl
