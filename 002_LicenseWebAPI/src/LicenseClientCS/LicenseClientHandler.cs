@@ -2,6 +2,7 @@ using LicenseWebAPI.Controllers.Models;
 using LicenseWebAPI.Local;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;

@@ -36,6 +36,10 @@ namespace SymCamera
             [MethodImpl(MethodImplOptions.InternalCall)]
             get;
         }
+
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        IClip get_Clip([In] int index);
     }
 
     /// <summary>
@@ -320,8 +324,7 @@ namespace SymCamera
     }
 
     /// <summary>
-    /// Only the count is declared locally, so individual items cannot be reached through this
-    /// interface.
+    /// The count and the items by index, numbered from 1.
     /// </summary>
     [Guid("D772EDD5-5149-4019-BC85-90EB4A1FB00F")]
     [ComImport]
@@ -333,6 +336,14 @@ namespace SymCamera
         int Count
         {
             [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
+
+        [DispId(0)]
+        IVideoChannelDetails this[int index]
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
             get;
         }
     }

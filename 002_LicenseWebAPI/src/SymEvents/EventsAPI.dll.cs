@@ -65,5 +65,13 @@ namespace SymEvents {
         [MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.Interface)]
         IImplementedAlarmTypeInfo FindAlarmTypeInfo([In] AlarmTypeEnum paramAlarmType);
+
+        [DispId(0)]
+        IImplementedAlarmTypeInfo this[int index]
+        {
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
     }
 }

@@ -1117,7 +1117,7 @@ namespace QUARIRIA.ZallaRio
             value = propertyBag.Read("Tours");
             if (value != null)
             {
-                m_ptzPresetTours = QUARIRIA.ZallaRio.Serializers.ListSerializer<PTZPresetTourListSerializer, List<SymCamera.IPTZPresetTour>>.Deserialize(typeof(QUARIRIA.ZallaRio.Serializers.ListSerializer<PTZPresetTourListSerializer, List<SymCamera.IPTZPresetTour>>), value, new List<SymCamera.IPTZPresetTour>());
+                m_ptzPresetTours = QUARIRIA.ZallaRio.Serializers.ListSerializer<PTZPresetTourListSerializer, List<SymCamera.IPTZPresetTour>>.Deserialize(value, new List<SymCamera.IPTZPresetTour>());
             }
             // The deserializer may return null, so the list is set to empty to keep later Count
             // and foreach calls safe.
@@ -1158,7 +1158,7 @@ namespace QUARIRIA.ZallaRio
             value = propertyBag.Read("Alarms");
             if (value != null)
             {
-                m_alarms = QUARIRIA.ZallaRio.Serializers.ListSerializer<AlarmTypeInfoListSerializer, SymEvents.IImplementedAlarmTypesCollection>.Deserialize(typeof(QUARIRIA.ZallaRio.Serializers.ListSerializer<AlarmTypeInfoListSerializer, SymEvents.IImplementedAlarmTypesCollection>), value, new FensafenWAVEImplementedAlarmTypesCollection());
+                m_alarms = QUARIRIA.ZallaRio.Serializers.ListSerializer<AlarmTypeInfoListSerializer, SymEvents.IImplementedAlarmTypesCollection>.Deserialize(value, new FensafenWAVEImplementedAlarmTypesCollection());
             }
             // A missing or unreadable alarm list falls back to an empty collection, which the next
             // block then seeds.
@@ -1441,6 +1441,7 @@ namespace QUARIRIA.ZallaRio
         /// <summary>
         /// preset information
         /// </summary>
+        SymCamera.IPTZPresetData SymCamera.IPTZPresetSettings.this[int index] => get_PTZPresetData(index);
         public SymCamera.IPTZPresetData get_PTZPresetData(int index)
         {
             DebugLog("PTZ getprset data " + index.ToString());
@@ -1767,6 +1768,7 @@ namespace QUARIRIA.ZallaRio
         /// <summary>
         /// preset information
         /// </summary>
+        SymCamera.IPTZPresetTour SymCamera.IPTZPresetTours.this[int index] => get_PTZPresetTour(index);
         public SymCamera.IPTZPresetTour get_PTZPresetTour(int index)
         {
             DebugLog("get ptzpresettour " + index.ToString());
@@ -2690,7 +2692,7 @@ namespace QUARIRIA.ZallaRio
             // authType is reset to Bearer before the probe, so a failed probe leaves Bearer in
             // place together with an empty version string.
             authType = "Bearer";
-            WaveResult resultGetVersion = new WaveRESTClient(hostaddress, username, password, "Bearer", "https").getWebHome();
+            WaveVMSApi.WaveResult resultGetVersion = new WaveRESTClient(hostaddress, username, password, "Bearer", "https").getWebHome();
             if (resultGetVersion.Error == WaveErrorResults.STATUS_OK)
             {
                 DebugLog("CheckVersion: " + resultGetVersion.Server);
@@ -2734,7 +2736,7 @@ namespace QUARIRIA.ZallaRio
             authType = "Bearer";
             // The version probe always uses a Bearer REST client, whatever authType is current,
             // because the reply only supplies the server header that the version is read from.
-            WaveResult resultGetVersion = await new WaveRESTClient(hostaddress, username, password, "Bearer", "https").getWebHomeAsync();
+            WaveVMSApi.WaveResult resultGetVersion = await new WaveRESTClient(hostaddress, username, password, "Bearer", "https").getWebHomeAsync();
             if (resultGetVersion.Error == WaveErrorResults.STATUS_OK)
             {
                 DebugLog("CheckVersionAsync: " + resultGetVersion.Server);

@@ -301,7 +301,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
             if (authType == "Bearer")
             {
                 WaveRESTClient waveClient = new WaveRESTClient(m_ipaddress, m_username, m_password, "Bearer", "https");
-                waveClient.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                waveClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                 waveClient.GetSessionTokenClient();
                 GetDeviceRecordsResult cameras = waveClient.getDeviceRecordsClient();
                 DebugLog("EventMonitor_Cameras:" + cameras.ErrorMessage);
@@ -502,7 +502,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
                 // Connect or Load do not affect the loop below.
                 CameraChannel[] cameras = (CameraChannel[])m_cameras.ToArray(typeof(CameraChannel));
                 WaveSystemApiClient waveSystemClient = new WaveSystemApiClient(m_ipaddress, m_username, m_password, authType, "https");
-                waveSystemClient.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                waveSystemClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
 
                 if (authType == "Bearer")
                 {
@@ -548,7 +548,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
                             {
                                 break;
                             }
-                            DateTime DateTimeOfTxn = Utility.UtcMsToUtcDateTime(long.Parse(alarm.eventParams.eventTimestampUsec));
+                            DateTime DateTimeOfTxn = WaveVMSApi.Utility.UtcMsToUtcDateTime(long.Parse(alarm.eventParams.eventTimestampUsec));
                             if (dtLastTime < DateTimeOfTxn)
                             {
                                 dtLastTime = DateTimeOfTxn;
@@ -695,7 +695,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
                 CameraChannel[] cameras = (CameraChannel[])m_cameras.ToArray(typeof(CameraChannel));
 
                 WaveSystemApiClient waveSystemClient = new WaveSystemApiClient(m_ipaddress, m_username, m_password, authType, "https");
-                waveSystemClient.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                waveSystemClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
 
                 if (authType == "Bearer")
                 {
@@ -731,7 +731,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
                             {
                                 break;
                             }
-                            DateTime DateTimeOfTxn = Utility.UtcMsToUtcDateTime(Int64.Parse(alarm.eventParams.eventTimestampUsec));
+                            DateTime DateTimeOfTxn = WaveVMSApi.Utility.UtcMsToUtcDateTime(Int64.Parse(alarm.eventParams.eventTimestampUsec));
                             if (dtLastTime < DateTimeOfTxn)
                             {
                                 dtLastTime = DateTimeOfTxn;
@@ -1243,7 +1243,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
                 if (authType == "Bearer")
                 {
                     WaveRESTClient waveClient = new WaveRESTClient(m_ipaddress, m_username, m_password, "Bearer", "https");
-                    waveClient.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                    waveClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                     waveClient.GetSessionTokenClient();
                     GetDeviceRecordsResult cameras = waveClient.getDeviceRecordsClient();
                     DebugLog("DoOnline: getDeviceRecordsClient()" + cameras.ErrorMessage);
@@ -1460,6 +1460,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
         }
     }
 
+    IVideoChannelDetails IVideoChannelDetailsCollection.this[int index] => get_Item(index);
     public IVideoChannelDetails get_Item(int index)
     {
         DebugLog("VidChanDet Get:" + index.ToString());
@@ -1500,7 +1501,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
                 if (authType == "Bearer")
                 {
                     WaveRESTClient waveClient = new WaveRESTClient(m_ipaddress, m_username, m_password, "Bearer", "https");
-                    waveClient.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                    waveClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                     waveClient.GetSessionTokenClient();
                     GetDeviceRecordsResult cameras = waveClient.getDeviceRecordsClient();
                     DebugLog("Connect:" + cameras.ErrorMessage);
@@ -1667,7 +1668,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
             if (authType == "Bearer")
             {
                 WaveRESTClient waveClient = new WaveRESTClient(m_ipaddress, m_username, m_password, "Bearer", "https");
-                waveClient.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                waveClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                 await waveClient.GetSessionTokenAsync();
                 GetDeviceRecordsResult cameras = await waveClient.getDeviceRecordsAsync();
                 DebugLog("ServerConnectAsync:" + cameras.ErrorMessage);
@@ -1757,7 +1758,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
             if (authType == "Bearer")
             {
                 WaveRESTClient waveClient = new WaveRESTClient(m_ipaddress, m_username, m_password, "Bearer", "https");
-                waveClient.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                waveClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                 waveClient.GetSessionTokenClient();
                 GetDeviceRecordsResult cameras = waveClient.getDeviceRecordsClient();
                 DebugLog("ServerConnect:" + cameras.ErrorMessage);
@@ -1998,7 +1999,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
 
     private void getSettings(string hostaddress, string username, string password)
     {
-        WaveResult response;
+        WaveVMSApi.WaveResult response;
         // authType is reset before each probe, so a server whose version changes away from 4 goes
         // back to Bearer.
         authType = "Bearer";
@@ -2006,7 +2007,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
         if (response.Error == 0)
         {
             DebugLog("getSettings: " + response.Server);
-            this.statisticsReportLastVersion = Utility.GetVersionFromHeaderServer(response.Server);
+            this.statisticsReportLastVersion = WaveVMSApi.Utility.GetVersionFromHeaderServer(response.Server);
             // Only the major version part is compared. "4.2.0" gives "4" and switches to Basic
             // auth, while "5.1.3" or anything else keeps Bearer. The choice lasts until the next
             // probe resets it at the top of this method.
@@ -2033,13 +2034,13 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
 
     private async void getSettingsAsync(string hostaddress, string username, string password)
     {
-        WaveResult response;
+        WaveVMSApi.WaveResult response;
         authType = "Bearer";
         response = await new WaveRESTClient(hostaddress, username, password, "Bearer", "https").getWebHomeAsync();
         if (response.Error == 0)
         {
             DebugLog("getSettingsAsync: " + response.Server);
-            this.statisticsReportLastVersion = Utility.GetVersionFromHeaderServer(response.Server);
+            this.statisticsReportLastVersion = WaveVMSApi.Utility.GetVersionFromHeaderServer(response.Server);
             // This is the same major-version rule as getSettings: "4" selects Basic auth and
             // anything else keeps Bearer.
             if (statisticsReportLastVersion.Split('.')[0] == "4")

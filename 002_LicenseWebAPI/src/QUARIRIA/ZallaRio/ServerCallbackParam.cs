@@ -2,8 +2,6 @@ using System.Net;
 using System.Xml.XPath;
 using System.Security.Cryptography;
 
-using Wavevmscpnet;
-using QUARIRIA.ZallaRio.Commons;
 
 namespace QUARIRIA.ZallaRio
 {

@@ -439,7 +439,7 @@ namespace QUARIRIA.ZallaRio
                     // Any server whose major version is not 4 takes this path.
                     WaveRESTClient ws = new WaveRESTClient(m_ipaddress, m_username, m_password, authType, "https");
 
-                    ws.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                    ws.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
 
                     ws.GetSessionTokenClient();
 
@@ -736,11 +736,11 @@ namespace QUARIRIA.ZallaRio
                         }
                     }
 
-                    DebugLog(string.Format("EventMonitor_EventAlarm:{0}[{1}]-{2}[{3}]", dtEventReadStart.ToString("s"), Utility.LocalDateTimeToUtcMs(dtEventReadStart), dtEventReadEnd.ToString("s"), Utility.LocalDateTimeToUtcMs(dtEventReadEnd)));
+                    DebugLog(string.Format("EventMonitor_EventAlarm:{0}[{1}]-{2}[{3}]", dtEventReadStart.ToString("s"), WaveVMSApi.Utility.LocalDateTimeToUtcMs(dtEventReadStart), dtEventReadEnd.ToString("s"), WaveVMSApi.Utility.LocalDateTimeToUtcMs(dtEventReadEnd)));
 
                     WaveSystemApiClient ws = new WaveSystemApiClient(m_ipaddress, m_username, m_password, authType, "https");
 
-                    ws.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                    ws.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
 
                     // Major version 4 servers use Basic credentials on each request and need no
                     // session token.
@@ -800,7 +800,7 @@ namespace QUARIRIA.ZallaRio
                                 // catch below then abandons the rest of the batch, and
                                 // dtEventReadStart is not advanced, so the same window is read
                                 // again on the next tick.
-                                var eventDateTime = Utility.UtcMsToUtcDateTime(long.Parse(e.eventParams.eventTimestampUsec));
+                                var eventDateTime = WaveVMSApi.Utility.UtcMsToUtcDateTime(long.Parse(e.eventParams.eventTimestampUsec));
 
                                 if (dtRead < eventDateTime)
                                 {
@@ -1334,12 +1334,12 @@ namespace QUARIRIA.ZallaRio
 
             if (dtFrom.HasValue)
             {
-                pars.Add("from", Utility.LocalDateTimeToUtcMs(dtFrom.Value).ToString() + "(" + dtFrom.Value.ToString("o") + ")");
+                pars.Add("from", WaveVMSApi.Utility.LocalDateTimeToUtcMs(dtFrom.Value).ToString() + "(" + dtFrom.Value.ToString("o") + ")");
             }
 
             if (dtTo.HasValue)
             {
-                pars.Add("to", Utility.LocalDateTimeToUtcMs(dtTo.Value).ToString() + "(" + dtTo.Value.ToString("o") + ")");
+                pars.Add("to", WaveVMSApi.Utility.LocalDateTimeToUtcMs(dtTo.Value).ToString() + "(" + dtTo.Value.ToString("o") + ")");
             }
 
             pars.Add("format", "json");
@@ -1417,7 +1417,7 @@ namespace QUARIRIA.ZallaRio
             {
                 DebugLog("getSettings: " + received.Server);
 
-                statisticsReportLastVersion = Utility.GetVersionFromHeaderServer(received.Server);
+                statisticsReportLastVersion = WaveVMSApi.Utility.GetVersionFromHeaderServer(received.Server);
 
                 // Only the major number matters. A version "4.2.0" selects Basic authentication,
                 // and "5.1.0" keeps Bearer.
@@ -1459,7 +1459,7 @@ namespace QUARIRIA.ZallaRio
             if (received.Error == 0)
             {
                 DebugLog("getSettingsAsync: " + received.Server);
-                statisticsReportLastVersion = Utility.GetVersionFromHeaderServer(received.Server);
+                statisticsReportLastVersion = WaveVMSApi.Utility.GetVersionFromHeaderServer(received.Server);
 
                 var parts = statisticsReportLastVersion.Split('.');
                 if (parts[0] == "4")

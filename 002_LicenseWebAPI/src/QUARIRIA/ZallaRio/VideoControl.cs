@@ -556,7 +556,7 @@ namespace QUARIRIA.ZallaRio
 
             if (authType== "Bearer") {
                 WaveRESTClient wrc = new WaveRESTClient(cam.IPAddress, username, password, authType, "https");
-                wrc.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                wrc.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                 CreateSessionResult csr = wrc.GetCreateSessionTokenClient();
                 if (csr.Error != 0 || csr.Response == null)
                 {
@@ -744,7 +744,7 @@ namespace QUARIRIA.ZallaRio
             if (authType == "Bearer")
             {
                 WaveRESTClient wrc = new WaveRESTClient(cam.IPAddress, username, password, authType, "https");
-                wrc.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                wrc.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                 CreateSessionResult csr = wrc.GetCreateSessionTokenClient();
                 if (csr.Error != 0 || csr.Response == null)
                 {
@@ -1104,7 +1104,7 @@ namespace QUARIRIA.ZallaRio
                 if (webhomeResult.Error == 0)
                 {
                     DebugLog("getWebHomeAsync: " + webhomeResult.Server);
-                    statisticsReportLastVersion = Utility.GetVersionFromHeaderServer(webhomeResult.Server);
+                    statisticsReportLastVersion = WaveVMSApi.Utility.GetVersionFromHeaderServer(webhomeResult.Server);
                     if (statisticsReportLastVersion.Split('.')[0] == "4")
                     {
                         authType = "Basic";
@@ -1120,7 +1120,7 @@ namespace QUARIRIA.ZallaRio
                 if (authType == "Bearer")
                 {
                     WaveRESTClient restClient = new WaveRESTClient(ipconfig.IPAddress, ipconfig.Username, ipconfig.Password, "Bearer", "https");
-                    restClient.Version = Utility.GetVersionFromVersionString(statisticsReportLastVersion);
+                    restClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                     BearerSessionToken = await restClient.GetSessionTokenAsync();
 
                     GetDeviceRecordResult dev = await restClient.getDeviceRecordAsync(chID);
@@ -1152,7 +1152,7 @@ namespace QUARIRIA.ZallaRio
 
                 // hls용 쿼리스트링
                 System.Collections.Generic.Dictionary<string, string> dict = new System.Collections.Generic.Dictionary<string, string>();
-                dict.Add("pos", Utility.LocalDateTimeToUtcMs(param.Start).ToString());
+                dict.Add("pos", WaveVMSApi.Utility.LocalDateTimeToUtcMs(param.Start).ToString());
                 dict.Add("duration", ((int)(param.End - param.Start).TotalSeconds).ToString());
 
                 if (dict.Count() > 0)
@@ -1333,7 +1333,7 @@ namespace QUARIRIA.ZallaRio
             if (webhomeResult.Error == 0)
             {
                 DebugLog("CheckVersion: " + webhomeResult.Server);
-                this.statisticsReportLastVersion = Utility.GetVersionFromHeaderServer(webhomeResult.Server);
+                this.statisticsReportLastVersion = WaveVMSApi.Utility.GetVersionFromHeaderServer(webhomeResult.Server);
                 if (statisticsReportLastVersion.Split('.')[0] == "4")
                 {
                     authType = "Basic";

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 
-using QUARIRIA.ZallaRio.Properties;
 using LicenseWebAPI.Dto;
 
 

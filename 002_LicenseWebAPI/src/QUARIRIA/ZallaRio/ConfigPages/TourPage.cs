@@ -591,7 +591,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
                 {
                     oClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                     oClient.GetSessionTokenClient();
-                    WaveResult oRes = oClient.postCreatePresetPtz(videoChannel.VideoChannel.TrimBrackets(), presetId.ToString(), presetname);
+                    WaveVMSApi.WaveResult oRes = oClient.postCreatePresetPtz(videoChannel.VideoChannel.TrimBrackets(), presetId.ToString(), presetname);
                     if (oRes.Error != 0)
                     {
                         MessageBox.Show(oRes.ErrorMessage);
@@ -607,7 +607,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
                 }
                 else
                 {
-                    WaveResult oRes = oClient.CreatePresetPtz(videoChannel.VideoChannel.TrimBrackets(), presetId.ToString(), presetname);
+                    WaveVMSApi.WaveResult oRes = oClient.CreatePresetPtz(videoChannel.VideoChannel.TrimBrackets(), presetId.ToString(), presetname);
                     if (oRes.Error != 0)
                     {
                         MessageBox.Show(oRes.ErrorMessage);
@@ -681,7 +681,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
                     {
                         oClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
                         oClient.GetSessionTokenClient();
-                        WaveResult oRes = oClient.postCreatePresetPtz(videoChannel.VideoChannel.TrimBrackets(), presetId.ToString(), presetname);
+                        WaveVMSApi.WaveResult oRes = oClient.postCreatePresetPtz(videoChannel.VideoChannel.TrimBrackets(), presetId.ToString(), presetname);
                         if (oRes.Error != 0)
                         {
                             MessageBox.Show(oRes.ErrorMessage);
@@ -695,7 +695,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
                     }
                     else
                     {
-                        WaveResult oRes = oClient.CreatePresetPtz(videoChannel.VideoChannel.TrimBrackets(), presetId.ToString(), presetname);
+                        WaveVMSApi.WaveResult oRes = oClient.CreatePresetPtz(videoChannel.VideoChannel.TrimBrackets(), presetId.ToString(), presetname);
                         if (oRes.Error != 0)
                         {
                             MessageBox.Show(oRes.ErrorMessage);
@@ -1343,7 +1343,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
             if (oRes.Error == 0)
             {
                 DebugLog("getSettings: " + oRes.Server);
-                statisticsReportLastVersion = Utility.GetVersionFromHeaderServer(oRes.Server);
+                statisticsReportLastVersion = WaveVMSApi.Utility.GetVersionFromHeaderServer(oRes.Server);
                 // For example, a version such as "4.2.0" splits to "4" and switches to Basic,
                 // while "5.1.0" stays on Bearer.
                 if (statisticsReportLastVersion.Split('.')[0] == "4")
@@ -1379,7 +1379,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
             if (oRes.Error == 0)
             {
                 DebugLog("getSettingsAsync: " + oRes.Server);
-                statisticsReportLastVersion = Utility.GetVersionFromHeaderServer(oRes.Server);
+                statisticsReportLastVersion = WaveVMSApi.Utility.GetVersionFromHeaderServer(oRes.Server);
                 if (statisticsReportLastVersion.Split('.')[0] == "4")
                 {
                     authType = "Basic";
