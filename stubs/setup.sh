@@ -19,3 +19,14 @@ key.Close();'
 
 # Native stand-ins: the Windows API (stubs/WinApi), copied beside the programs by their builds.
 gcc -shared -fPIC -O2 -o stubs/WinApi/libwinapi.so stubs/WinApi/winapi.c -ldl
+
+# The WAVE server stand-in's certificate for localhost (stubs/certs), trusted by Mono: cert-sync of
+# the system bundle with it appended (a bundle of that certificate alone would remove all others).
+if [ ! -f stubs/certs/localhost.pfx ]; then
+    mkdir -p stubs/certs
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost -addext "subjectAltName=DNS:localhost" \
+        -keyout stubs/certs/localhost.key -out stubs/certs/localhost.crt 2>/dev/null
+    openssl pkcs12 -export -in stubs/certs/localhost.crt -inkey stubs/certs/localhost.key -out stubs/certs/localhost.pfx -passout pass:
+fi
+cat /etc/ssl/certs/ca-certificates.crt stubs/certs/localhost.crt > stubs/certs/bundle.crt
+cert-sync --quiet stubs/certs/bundle.crt

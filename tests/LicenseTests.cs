@@ -7,7 +7,6 @@ using LicenseWebAPI.Dto;
 using LicenseWebAPI.Local;
 using Xunit;
 
-[Collection("licence files")]
 public class LicenseTests
 {
     // The key mask of the first commit's licence page, and an arbitrary string that the key codec

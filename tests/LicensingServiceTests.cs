@@ -10,7 +10,6 @@ using LicenseWebAPI.Local;
 using LicensingManagerService;
 using Xunit;
 
-[Collection("licence files")]
 public class LicensingServiceTests
 {
     static LicensingServiceTests()

@@ -6,7 +6,6 @@ using QUARIRIA.ZallaRio;
 using SymConfig;
 using Xunit;
 
-[Collection("licence files")]
 public class PluginTests
 {
     [Fact]
