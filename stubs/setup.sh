@@ -22,11 +22,16 @@ gcc -shared -fPIC -O2 -o stubs/WinApi/libwinapi.so stubs/WinApi/winapi.c -ldl
 
 # The WAVE server stand-in's certificate for localhost (stubs/certs), trusted by Mono: cert-sync of
 # the system bundle with it appended (a bundle of that certificate alone would remove all others).
-if [ ! -f stubs/certs/localhost.pfx ]; then
-    mkdir -p stubs/certs
+# One certificate serves every checkout on this machine, so that none untrusts another's.
+shared="${WAVE_STANDIN_CERTS:-/var/lib/wave-standin}"
+if [ ! -f "$shared/localhost.pfx" ]; then
+    mkdir -p "$shared"
     openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj /CN=localhost -addext "subjectAltName=DNS:localhost" \
-        -keyout stubs/certs/localhost.key -out stubs/certs/localhost.crt 2>/dev/null
-    openssl pkcs12 -export -in stubs/certs/localhost.crt -inkey stubs/certs/localhost.key -out stubs/certs/localhost.pfx -passout pass:
+        -keyout "$shared/localhost.key" -out "$shared/localhost.crt" 2>/dev/null
+    openssl pkcs12 -export -in "$shared/localhost.crt" -inkey "$shared/localhost.key" -out "$shared/localhost.pfx" -passout pass:
 fi
+mkdir -p stubs/certs
+cp "$shared/localhost.crt" "$shared/localhost.pfx" stubs/certs/
 cat /etc/ssl/certs/ca-certificates.crt stubs/certs/localhost.crt > stubs/certs/bundle.crt
 cert-sync --quiet stubs/certs/bundle.crt
+

@@ -3,12 +3,21 @@
 // finds it by the host's component category, creates its classes by class id and calls them
 // through the host interfaces.
 //   register | unregister | types
+//   server <host:port> <user> <password> [seconds]   connect, cameras, pages, save and load
+//   alarms <host:port> <user> <password> <seconds> [all]   txn providers raising alarms (all: every type enabled)
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using System.Windows.Threading;
 using Microsoft.Win32;
+using SymCamera;
 using SymConfig;
+using SymEvents;
+using SymVideoServer;
 
 namespace SymmetryHost
 {
@@ -20,6 +29,10 @@ namespace SymmetryHost
         public static int Main(string[] args)
         {
             string verb = args.Length > 0 ? args[0] : "";
+            if (Environment.GetEnvironmentVariable("SYMMETRYHOST_TRACE") == "1")
+            {
+                System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.ConsoleTraceListener());
+            }
             switch (verb)
             {
                 case "register":
@@ -42,10 +55,184 @@ namespace SymmetryHost
                         }
                     }
                     return 0;
+                case "server":
+                    RunServer(args[1], args[2], args[3], args.Length > 4 ? int.Parse(args[4]) : 3);
+                    return 0;
+                case "alarms":
+                    RunAlarms(args[1], args[2], args[3], int.Parse(args[4]), Console.Out, args.Length > 5 && args[5] == "all" ? EnableAllAlarmTypes : (Action<object, List<object>>)null);
+                    return 0;
                 default:
-                    Console.Error.WriteLine("usage: SymmetryHost.exe register|unregister|types");
+                    Console.Error.WriteLine("usage: SymmetryHost.exe register|unregister|types | server|alarms <host:port> <user> <password> [seconds]");
                     return 2;
             }
+        }
+
+        public static string ServerClass => typeof(QUARIRIA.ZallaRio.Server).GUID.ToString("B");
+        public static string CameraClass => typeof(QUARIRIA.ZallaRio.Camera).GUID.ToString("B");
+
+        /// <summary>
+        /// A video server with its connection settings, connected: the host's Add of a server.
+        /// </summary>
+        public static object ConnectServer(string host, string user, string password)
+        {
+            object server = Create(ServerClass);
+            IIPConnectionSettings settings = (IIPConnectionSettings)server;
+            settings.IPAddress = host;
+            settings.Username = user;
+            settings.Password = password;
+            settings.Offline = false;
+            ((IOnlineConfiguration)server).UseOnlineConfiguration = true;
+            ((IOfflineMonitoringStateProvider)server).OfflineMonitoringEnabled = true;
+            ((ISMSItemPropertyBagStorage)server).Load(new PropertyBag());
+            ((IConnect)server).Connect();
+            return server;
+        }
+
+        /// <summary>
+        /// The cameras of a server, each a Camera object of its channel, as the host creates them.
+        /// </summary>
+        public static List<object> CreateCameras(object server)
+        {
+            var cameras = new List<object>();
+            IVideoChannelDetailsCollection channels = ((IVideoChannelDetailsProvider)server).VideoChannelDetails;
+            for (int i = 1; i <= channels.Count; i++)
+            {
+                object camera = Create(CameraClass);
+                IIPConnectionSettings serverSettings = (IIPConnectionSettings)server, settings = (IIPConnectionSettings)camera;
+                settings.IPAddress = serverSettings.IPAddress;
+                settings.Username = serverSettings.Username;
+                settings.Password = serverSettings.Password;
+                ((IParentObject)camera).ParentObject = server;
+                ((IVideoChannelProvider)camera).VideoChannel = channels[i].VideoChannel;
+                ((ISMSItemPropertyBagStorage)camera).Load(new PropertyBag());
+                cameras.Add(camera);
+            }
+            return cameras;
+        }
+
+        public static List<string> ConfigPages(object configurable)
+        {
+            IConfigurableObject pages = (IConfigurableObject)configurable;
+            return Enumerable.Range(0, pages.ConfigPageCount).Select(pages.get_ConfigPageClass).ToList();
+        }
+
+        /// <summary>
+        /// The user's choice in the host's alarm configuration: every alarm type enabled.
+        /// </summary>
+        public static void EnableAllAlarmTypes(object server, List<object> cameras)
+        {
+            foreach (object device in new[] { server }.Concat(cameras))
+            {
+                ImplementedAlarmTypesCollection types = ((IImplementedAlarmTypes)device).ImplementedAlarmTypeCollection;
+                for (int i = 0; i < types.Count; i++) types[i].Enabled = true;
+            }
+        }
+
+        static void RunServer(string host, string user, string password, int seconds)
+        {
+            object server = ConnectServer(host, user, password);
+            Console.WriteLine("online status: " + ((IOnlineStatusProvider)server).OnlineStatus);
+            PrintChannels(server);
+            Console.WriteLine("config pages: " + string.Join(" ", ConfigPages(server)));
+
+            PropertyBag bag = new PropertyBag();
+            ((ISMSItemPropertyBagStorage)server).Save(bag);
+            Console.WriteLine("saved: " + string.Join(" ", Enumerable.Range(0, bag.Count).Select(i => bag[i])));
+            object loaded = Create(ServerClass);
+            ((IIPConnectionSettings)loaded).Offline = true;
+            ((ISMSItemPropertyBagStorage)loaded).Load(bag);
+            Console.WriteLine("loaded into a new server:");
+            PrintChannels(loaded);
+            ShowPages(server, ConfigPages(server), seconds);
+        }
+
+        static void PrintChannels(object server)
+        {
+            IVideoChannelDetailsCollection channels = ((IVideoChannelDetailsProvider)server).VideoChannelDetails;
+            for (int i = 1; i <= channels.Count; i++)
+            {
+                Console.WriteLine("channel {0}: {1} {2}", i, channels[i].VideoChannel, channels[i].DisplayText);
+            }
+        }
+
+        /// <summary>
+        /// Shows the config pages of an object in a window of tabs, as the host's config dialog.
+        /// </summary>
+        public static void ShowPages(object configurable, IEnumerable<string> pageClasses, int seconds)
+        {
+            Form form = new Form { Text = "Configuration", Width = 640, Height = 480 };
+            TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+            form.Controls.Add(tabs);
+            var pages = new List<Control>();
+            foreach (string pageClass in pageClasses)
+            {
+                Control page = (Control)Create(pageClass);
+                IConfigPage configPage = (IConfigPage)page;
+                configPage.ConfigurableObject = configurable;
+                TabPage tab = new TabPage(configPage.Caption);
+                page.Dock = DockStyle.Fill;
+                tab.Controls.Add(page);
+                tabs.TabPages.Add(tab);
+                pages.Add(page);
+            }
+            // The pages load once the window is up; the window, and any message box a page
+            // opened, closes after the given seconds.
+            form.Shown += (s, e) =>
+            {
+                foreach (Control page in pages)
+                {
+                    ((IConfigPage)page).LoadPage();
+                    ((IActivateConfigPage)page).Activate();
+                    Console.WriteLine("page " + ((IConfigPage)page).Caption + " shown");
+                }
+            };
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = seconds * 1000 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().ToList()) open.Close();
+            };
+            timer.Start();
+            Application.Run(form);
+        }
+
+        /// <summary>
+        /// Creates the txn providers of the server and its cameras on a thread that runs a
+        /// dispatcher loop, as the host does, and collects the alarms they raise for some seconds.
+        /// </summary>
+        public static AlarmSink RunAlarms(string host, string user, string password, int seconds, System.IO.TextWriter output, Action<object, List<object>> configure = null)
+        {
+            AlarmSink sink = new AlarmSink(output);
+            var providers = new List<IDeviceTxnProviderDestroy>();
+            DispatcherFrame frame = new DispatcherFrame();
+            Dispatcher dispatcher = null;
+            ManualResetEvent started = new ManualResetEvent(false);
+            Thread thread = new Thread(() =>
+            {
+                dispatcher = Dispatcher.CurrentDispatcher;
+                started.Set();
+                object server = ConnectServer(host, user, password);
+                List<object> cameras = CreateCameras(server);
+                configure?.Invoke(server, cameras);
+                foreach (object device in new[] { server }.Concat(cameras))
+                {
+                    object provider = Create(((IDeviceTxnProviderDetails)device).TxnProviderClass);
+                    ((IDeviceTxnProvider)provider).CreateTxnProvider(device, sink);
+                    providers.Add((IDeviceTxnProviderDestroy)provider);
+                }
+                Dispatcher.PushFrame(frame);
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            started.WaitOne();
+            Thread.Sleep(seconds * 1000);
+            foreach (IDeviceTxnProviderDestroy provider in providers.ToList())
+            {
+                provider.BeginDestroy();
+                provider.WaitForDestroy();
+            }
+            dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => frame.Continue = false));
+            thread.Join();
+            return sink;
         }
 
         /// <summary>
@@ -83,6 +270,45 @@ namespace SymmetryHost
             Guid id = new Guid(clsid);
             Type type = PluginAssembly.GetTypes().First(t => t.GUID == id && t.IsDefined(typeof(GuidAttribute), false));
             return Activator.CreateInstance(type);
+        }
+    }
+
+    /// <summary>
+    /// The host's property bag: named values kept in the order they were first written.
+    /// </summary>
+    public class PropertyBag : ISMSItemPropertyBag
+    {
+        private readonly List<KeyValuePair<string, object>> m_values = new List<KeyValuePair<string, object>>();
+        public int Count => m_values.Count;
+        public string this[int index] => m_values[index].Key;
+        public object get_PropertyValue(int index) => m_values[index].Value;
+        public object Read(string name) => m_values.FirstOrDefault(x => x.Key == name).Value;
+
+        public void Write(string name, object value)
+        {
+            m_values.RemoveAll(x => x.Key == name);
+            m_values.Add(new KeyValuePair<string, object>(name, value));
+        }
+    }
+
+    /// <summary>
+    /// The host's alarm sink: records and prints each alarm a txn provider raises.
+    /// </summary>
+    public class AlarmSink : IDeviceAlarmProvider
+    {
+        private readonly System.IO.TextWriter m_output;
+        public readonly List<IAlarmsInfo3> Alarms = new List<IAlarmsInfo3>();
+
+        public AlarmSink(System.IO.TextWriter output)
+        {
+            m_output = output;
+        }
+
+        public void RaiseDeviceAlarm(IAlarmsInfo alarmsInfo)
+        {
+            IAlarmsInfo3 alarm = (IAlarmsInfo3)alarmsInfo;
+            lock (Alarms) Alarms.Add(alarm);
+            m_output.WriteLine("alarm {0} {1} channel {2} at {3:s}Z {4}", alarm.alarmType, alarm.deviceType, alarm.channelNumber, alarm.dateTimeofTxnInUTC, alarm.AdditionalDisplayText.Replace(Environment.NewLine, " | "));
         }
     }
 

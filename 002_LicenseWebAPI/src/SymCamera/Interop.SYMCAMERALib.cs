@@ -11,7 +11,6 @@ namespace SymCamera
     /// </summary>
     [Guid("F6310E5B-75CA-4B02-B2FD-D71A3E583BCA")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IClipCollection
     {
@@ -47,7 +46,6 @@ namespace SymCamera
     /// </summary>
     [Guid("57FDD2A3-138F-4CCA-8D5D-89E3B2E102E4")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IClipSearch
     {
@@ -66,7 +64,6 @@ namespace SymCamera
     /// </summary>
     [Guid("9C1D7ED5-B235-4E22-8C15-04B67AE0135F")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IExportVideo
     {
@@ -124,7 +121,6 @@ namespace SymCamera
     /// </summary>
     [Guid("601D7C81-767B-4139-A63C-FE4DB54E0570")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPTZController
     {
@@ -141,7 +137,6 @@ namespace SymCamera
 
     [Guid("32075759-CEC2-4C62-A8A8-1A1A4B3EAF48")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPTZFocusController
     {
@@ -154,7 +149,6 @@ namespace SymCamera
     /// back through the same object.
     /// </summary>
     [Guid("B5F24F07-849F-4BC4-B43C-5CFE47A0CDF3")]
-    [TypeIdentifier]
     [ComImport]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPTZPresetData
@@ -204,7 +198,6 @@ namespace SymCamera
     /// </summary>
     [Guid("F26CE9ED-E256-4EC1-BF11-E00CAA0D75D9")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPTZPresetInfo
     {
@@ -229,7 +222,6 @@ namespace SymCamera
     /// </summary>
     [Guid("2F0929F9-F6FC-45A7-98FB-E27183131EFB")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPTZVariable
     {
@@ -239,7 +231,6 @@ namespace SymCamera
 
     [Guid("F4D26715-9B1F-4ABF-80E4-C1BB43AF35C6")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IPTZZoomController
     {
@@ -248,7 +239,6 @@ namespace SymCamera
     }
 
     [Guid("CC2B54B4-0E50-4749-8B46-CF7ADAD92CFA")]
-    [TypeIdentifier]
     [ComImport]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IRecordingControl
@@ -262,7 +252,6 @@ namespace SymCamera
 
     [Guid("2EF677A3-FA43-47B1-839B-6733B838CEE0")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IStreamingMediaForRecordingURL
     {
@@ -273,7 +262,6 @@ namespace SymCamera
 
     [Guid("435C175B-ABF5-4982-A09A-01544AB8638E")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IStreamingMediaURL
     {
@@ -284,7 +272,6 @@ namespace SymCamera
 
     [Guid("ED65EB53-0AC5-44D6-AFDD-6FD1835FE1E4")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface ITagVideoControl
     {
@@ -294,7 +281,6 @@ namespace SymCamera
 
     [Guid("5E062649-81A7-486F-B410-A8A4BD78C6E9")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IVideoChannelDetails
     {
@@ -328,7 +314,6 @@ namespace SymCamera
     /// </summary>
     [Guid("D772EDD5-5149-4019-BC85-90EB4A1FB00F")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IVideoChannelDetailsCollection
     {
@@ -350,7 +335,6 @@ namespace SymCamera
 
     [Guid("3BF5147F-5F4D-4C88-8216-D6B0E618667F")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IVideoChannelDetailsProvider
     {
@@ -367,7 +351,6 @@ namespace SymCamera
     /// Values take their order from the type library (0, 1, 2), so members must not be reordered or
     /// given explicit values.
     /// </summary>
-    [TypeIdentifier("2DE8756A-BCFA-4B00-AD19-CE38F89F9033", "SymCamera.PTZSettings")]
     public enum PTZSettings
     {
         PTZ_UNSUPPORTED,
@@ -378,21 +361,18 @@ namespace SymCamera
     /// <summary>
     /// Numeric values are fixed by the type library; left is 0 and right is 1.
     /// </summary>
-    [TypeIdentifier("2DE8756A-BCFA-4B00-AD19-CE38F89F9033", "SymCamera.PanDirectionEnum")]
     public enum PanDirectionEnum
     {
         PTZ_PAN_LEFT,
         PTZ_PAN_RIGHT
     }
 
-    [TypeIdentifier("2DE8756A-BCFA-4B00-AD19-CE38F89F9033", "SymCamera.TiltDirectionEnum")]
     public enum TiltDirectionEnum
     {
         PTZ_TILT_UP,
         PTZ_TILT_DOWN
     }
 
-    [TypeIdentifier("2DE8756A-BCFA-4B00-AD19-CE38F89F9033", "SymCamera.ZoomDirectionEnum")]
     public enum ZoomDirectionEnum
     {
         PTZ_ZOOM_IN,

@@ -8,7 +8,6 @@ namespace SymConfig
     /// <summary>
     /// Enum members map to their type-library values in order, starting at 0 for UnknownConfig.
     /// </summary>
-    [TypeIdentifier("B77EAAE5-B7F4-4F56-BB85-F02A3A502995", "SymConfig.ConfigModeEnum")]
     public enum ConfigModeEnum
     {
         UnknownConfig,
@@ -23,7 +22,6 @@ namespace SymConfig
     /// </summary>
     [Guid("72059208-B436-49E6-8F0D-BDD91528661F")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IActivateConfigPage
     {
@@ -39,7 +37,6 @@ namespace SymConfig
     /// </summary>
     [Guid("35BB0C06-DF5E-4148-B2C5-B04FD873E32B")]
     [ComImport]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IAdvancedRecordingControl
     {

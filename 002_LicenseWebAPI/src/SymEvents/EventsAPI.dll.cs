@@ -9,7 +9,6 @@ namespace SymEvents {
     /// </summary>
     [ComImport]
     [Guid("9FE8F359-D61E-4464-B805-7B4255BD3EBC")]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IDeviceAlarmProvider
     {
@@ -22,7 +21,6 @@ namespace SymEvents {
 
     [ComImport]
     [Guid("AFD515C8-3727-4131-B195-758AD0584CC6")]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IDeviceTxnProviderDestroy
     {
@@ -38,7 +36,6 @@ namespace SymEvents {
 
     [ComImport]
     [Guid("75C7EDA3-6A1C-482C-8139-474077BBE1D3")]
-    [TypeIdentifier]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IDeviceTxnProviderDetails
     {
@@ -47,11 +44,10 @@ namespace SymEvents {
     }
 
     /// <summary>
-    /// TypeIdentifier makes this type equivalent to any other declaration with the same GUID, so
-    /// its shape must stay identical to the native definition.
+    /// Matched to the native interface by its GUID, so its shape must stay identical to the native
+    /// definition.
     /// </summary>
     [ComImport]
-    [TypeIdentifier]
     [Guid("70995356-4BD0-41FD-801A-3017025B9386")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IImplementedAlarmTypesCollection

@@ -4,10 +4,9 @@ using System.Runtime.InteropServices;
 
 namespace SymVideo {
     /// <summary>
-    /// TypeIdentifier equates this enum with the named native type; values are positional from
-    /// zero, so inserting or reordering members changes what the native side receives.
+    /// Mirrors the native enum; values are positional from zero, so inserting or reordering members
+    /// changes what the native side receives.
     /// </summary>
-    [TypeIdentifier("D7239204-CD75-493A-B639-C061C370593C", "SymVideo.AspectRatioEnum")]
     public enum AspectRatioEnum
     {
         ASPECT_LOCK,
@@ -19,7 +18,6 @@ namespace SymVideo {
     /// exactly as they are.
     /// </summary>
     [ComImport]
-    [TypeIdentifier]
     [Guid("459346C9-EF99-4CFB-B840-04E69A931B8D")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IAudio
@@ -35,7 +33,6 @@ namespace SymVideo {
     }
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("81CC5750-2A91-45F9-9237-1F0D768A50F9")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IRecordedVideo
@@ -57,7 +54,6 @@ namespace SymVideo {
     }
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("CA7A273B-7718-45F9-B0A7-449B5B10F718")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface ITimelineIntegration
@@ -72,7 +68,6 @@ namespace SymVideo {
     }
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("F701765F-0979-404A-B3E0-D17508B13F91")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IVideo
@@ -105,7 +100,6 @@ namespace SymVideo {
     }
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("298FFC6E-242C-4D14-ACC6-2403496A805A")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IVideoPlayback
@@ -119,7 +113,6 @@ namespace SymVideo {
     }
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("A3F1FC9B-CEB3-4303-914D-1AA5BBC3BEC4")]
     [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IVideoState

@@ -1286,10 +1286,8 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
                     DebugLog("DoOnline: getCamerasEx()" + cameras.ErrorMessage);
                     if (cameras.Error == 0)
                     {
-                        if (UseOnlineConfiguration)
+                        if (UseOnlineConfiguration && !m_configPages.Contains(ConfigPage.ServerInfoPage))
                         {
-                            // In the Basic branch the server-info page is added without a Contains
-                            // check.
                             m_configPages.Add(typeof(ServerInfoPage).GUID.ToString("B"));
                         }
                         if (cameras.Cameras != null)

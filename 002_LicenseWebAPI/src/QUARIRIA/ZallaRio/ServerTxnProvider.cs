@@ -190,7 +190,7 @@ namespace QUARIRIA.ZallaRio
             {
                 // BeginInvoke does not wait, so the polling loop keeps going while the host
                 // processes earlier alarms in queue order.
-                m_dispatcher.BeginInvoke(new EventReceivedCallbackDelegate(EventReceivedCallback), new object[] { alarmsInfo });
+                m_dispatcher.BeginInvoke(DispatcherPriority.Normal, new EventReceivedCallbackDelegate(EventReceivedCallback), alarmsInfo);
             }
             else
             {

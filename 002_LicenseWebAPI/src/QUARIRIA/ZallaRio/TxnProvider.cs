@@ -185,7 +185,7 @@ namespace QUARIRIA.ZallaRio
             // after it ends is only logged, not raised.
             if (m_dispatcher.Thread.IsAlive && !m_dispatcher.CheckAccess())
             {
-                m_dispatcher.BeginInvoke(new EventReceivedCallbackDelegate(this.EventReceivedCallback), alarmsInfo);
+                m_dispatcher.BeginInvoke(DispatcherPriority.Normal, new EventReceivedCallbackDelegate(this.EventReceivedCallback), alarmsInfo);
             }
             else
             {
