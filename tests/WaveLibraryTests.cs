@@ -26,16 +26,6 @@ public class WaveLibraryTests
         return api;
     }
 
-    /// <summary>The stand-in's own record of a camera, with the last PTZ command it was sent.</summary>
-    static JObject Device(string id)
-    {
-        using (var client = new HttpClient())
-        {
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(User5 + ":" + Password5)));
-            return JObject.Parse(client.GetStringAsync("https://" + Host5 + "/rest/v2/devices/" + id).Result);
-        }
-    }
-
     [Fact]
     public void IdentityAndAccess()
     {
@@ -117,18 +107,18 @@ public class WaveLibraryTests
         WaveServerAPIClient api = Api();
         string id = Ptz.Trim('{', '}');
         Assert.Equal(0, api.postContinuousMovePtzAsync(id, 0.5, -0.5, 0).Result.Error);
-        JObject last = (JObject)Device(Ptz)["lastPtzCommand"];
+        JObject last = (JObject)DeviceState(Ptz)["lastPtzCommand"];
         Assert.Equal("ContinuousMovePtzCommand", (string)last["command"]);
         Assert.Equal("-0.5", (string)last["ySpeed"]);
         Assert.Equal(0, api.ContinuousFocusPtzAsync(id, 1).Result.Error);
-        Assert.Equal("ContinuousFocusPtzCommand", (string)Device(Ptz)["lastPtzCommand"]["command"]);
+        Assert.Equal("ContinuousFocusPtzCommand", (string)DeviceState(Ptz)["lastPtzCommand"]["command"]);
         Assert.Equal(0, api.AbsoluteDeviceMovePtzAsync(id, 1, 2, 3, 0.5).Result.Error);
 
         Assert.Equal(0, api.postCreatePresetPtz(id, "p-new", "New").Error);
         Assert.Equal(0, api.postUpdatePresetPtz(id, "p-new", "Renamed").Error);
         Assert.Contains(api.GetPresetsPtzAsync(id).Result.Response.reply, p => p.id == "p-new" && p.name == "Renamed");
         Assert.Equal(0, api.postActivatePresetPtz(id, "p-new", 1).Error);
-        Assert.Equal("p-new", (string)Device(Ptz)["activePreset"]);
+        Assert.Equal("p-new", (string)DeviceState(Ptz)["activePreset"]);
         Assert.Equal(0, api.postRemovePresetPtz(id, "p-new").Error);
         Assert.Equal(2, api.RemovePresetPtzAsync(id, "p-new").Result.Error);
         Assert.Equal("t-round", api.GetToursPtzAsync(id).Result.Response.reply.Single().id);

@@ -44,6 +44,27 @@ public class WaveServerFixture : IDisposable
         return process;
     }
 
+    /// <summary>The stand-in's own record of a camera: status, recording flag, last PTZ command, active preset.</summary>
+    public static Newtonsoft.Json.Linq.JObject DeviceState(string id, string host = Host5, string user = User5, string password = Password5)
+    {
+        using (var client = new System.Net.Http.HttpClient())
+        {
+            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(user + ":" + password)));
+            return Newtonsoft.Json.Linq.JObject.Parse(client.GetStringAsync("https://" + host + "/rest/v2/devices/" + id).Result);
+        }
+    }
+
+    /// <summary>Waits up to five seconds for a condition that an asynchronous call makes true.</summary>
+    public static bool Eventually(Func<bool> condition)
+    {
+        for (int i = 0; i < 50; i++)
+        {
+            if (condition()) return true;
+            Thread.Sleep(100);
+        }
+        return condition();
+    }
+
     public void Dispose()
     {
         foreach (Process server in m_servers)

@@ -5,6 +5,7 @@
 //   register | unregister | types
 //   server <host:port> <user> <password> [seconds]   connect, cameras, pages, save and load
 //   alarms <host:port> <user> <password> <seconds> [all]   txn providers raising alarms (all: every type enabled)
+//   camera|ptz|presets|recording|clips <host:port> <user> <password> <channel>   a camera's jobs
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,8 +62,15 @@ namespace SymmetryHost
                 case "alarms":
                     RunAlarms(args[1], args[2], args[3], int.Parse(args[4]), Console.Out, args.Length > 5 && args[5] == "all" ? EnableAllAlarmTypes : (Action<object, List<object>>)null);
                     return 0;
+                case "camera":
+                case "ptz":
+                case "presets":
+                case "recording":
+                case "clips":
+                    RunCamera(verb, CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4]));
+                    return 0;
                 default:
-                    Console.Error.WriteLine("usage: SymmetryHost.exe register|unregister|types | server|alarms <host:port> <user> <password> [seconds]");
+                    Console.Error.WriteLine("usage: SymmetryHost.exe register|unregister|types | server|alarms <host:port> <user> <password> [seconds] | camera|ptz|presets|recording|clips <host:port> <user> <password> <channel>");
                     return 2;
             }
         }
@@ -97,17 +105,98 @@ namespace SymmetryHost
             IVideoChannelDetailsCollection channels = ((IVideoChannelDetailsProvider)server).VideoChannelDetails;
             for (int i = 1; i <= channels.Count; i++)
             {
-                object camera = Create(CameraClass);
-                IIPConnectionSettings serverSettings = (IIPConnectionSettings)server, settings = (IIPConnectionSettings)camera;
-                settings.IPAddress = serverSettings.IPAddress;
-                settings.Username = serverSettings.Username;
-                settings.Password = serverSettings.Password;
-                ((IParentObject)camera).ParentObject = server;
-                ((IVideoChannelProvider)camera).VideoChannel = channels[i].VideoChannel;
-                ((ISMSItemPropertyBagStorage)camera).Load(new PropertyBag());
-                cameras.Add(camera);
+                cameras.Add(CreateCamera(server, channels[i].VideoChannel));
             }
             return cameras;
+        }
+
+        /// <summary>
+        /// A Camera of one channel of its server, with the server's connection settings, loaded
+        /// from a property bag (empty for a new camera).
+        /// </summary>
+        public static object CreateCamera(object server, string channel, PropertyBag bag = null)
+        {
+            object camera = Create(CameraClass);
+            IIPConnectionSettings serverSettings = (IIPConnectionSettings)server, settings = (IIPConnectionSettings)camera;
+            settings.IPAddress = serverSettings.IPAddress;
+            settings.Username = serverSettings.Username;
+            settings.Password = serverSettings.Password;
+            ((IParentObject)camera).ParentObject = server;
+            ((IVideoChannelProvider)camera).VideoChannel = channel;
+            ((ISMSItemPropertyBagStorage)camera).Load(bag ?? new PropertyBag());
+            ((IOnlineConfiguration)camera).UseOnlineConfiguration = true;
+            return camera;
+        }
+
+        static void RunCamera(string verb, object camera)
+        {
+            IPTZPresetSettings presets = (IPTZPresetSettings)camera;
+            switch (verb)
+            {
+                case "camera":
+                    IVideoChannelDetails details = (IVideoChannelDetails)camera;
+                    Console.WriteLine("camera {0}: {1}, {2}, audio {3}, PTZ presets {4}", details.VideoChannel, details.DisplayText, ((IOnlineStatusProvider)camera).OnlineStatus,
+                        ((IAudioSettings)camera).EnableAudio, presets.PTZPresetsSupported);
+                    PrintPresets(presets);
+                    ImplementedAlarmTypesCollection types = ((IImplementedAlarmTypes)camera).ImplementedAlarmTypeCollection;
+                    Console.WriteLine("alarm types: " + string.Join(" ", Enumerable.Range(0, types.Count).Select(i => types[i].ImplementedAlarmType + "=" + types[i].Enabled)));
+                    Console.WriteLine("txn provider class: " + ((IDeviceTxnProviderDetails)camera).TxnProviderClass);
+                    Console.WriteLine("streaming: " + ((IStreamingMediaURL)camera).StreamingMediaURL() + " recording: " + ((IStreamingMediaForRecordingURL)camera).StreamingMediaForRecordingURL());
+                    Console.WriteLine("config pages: " + string.Join(" ", ConfigPages(camera)));
+                    PropertyBag bag = new PropertyBag();
+                    ((ISMSItemPropertyBagStorage)camera).Save(bag);
+                    Console.WriteLine("saved: " + string.Join(" ", Enumerable.Range(0, bag.Count).Select(i => bag[i])));
+                    break;
+                case "ptz":
+                    ((IPTZController)camera).Pan(0.5, PanDirectionEnum.PTZ_PAN_LEFT);
+                    Thread.Sleep(1000);
+                    ((IPTZController)camera).Tilt(0.25, TiltDirectionEnum.PTZ_TILT_DOWN);
+                    Thread.Sleep(1000);
+                    ((IPTZZoomController)camera).Zoom(0.5, ZoomDirectionEnum.PTZ_ZOOM_IN);
+                    Thread.Sleep(1000);
+                    ((IPTZFocusController)camera).Focus(1, FocusDirectionEnum.PTZ_FOCUS_NEAR);
+                    Thread.Sleep(1000);
+                    ((IPTZVariable)camera).PanTilt(0, PanDirectionEnum.PTZ_PAN_RIGHT, 0, TiltDirectionEnum.PTZ_TILT_UP);
+                    Thread.Sleep(1000);
+                    Console.WriteLine("sent: pan left 0.5, tilt down 0.25, zoom in 0.5, focus near 1, stop");
+                    break;
+                case "presets":
+                    PrintPresets(presets);
+                    presets.SendPreset(1);
+                    Console.WriteLine("went to preset 1");
+                    ((IActivatePTZPreset)camera).ActivatePresetReference(presets[0].UniqueReference);
+                    Console.WriteLine("went to preset " + presets[0].UniqueReference);
+                    presets.RemovePreset(presets.PTZPresetCount - 1);
+                    Console.WriteLine("removed preset " + (presets.PTZPresetCount - 1));
+                    break;
+                case "recording":
+                    ((IRecordingControl)camera).StartRecording();
+                    Thread.Sleep(2000);
+                    Console.WriteLine("recording on");
+                    ((IRecordingControl)camera).StopRecording();
+                    Thread.Sleep(2000);
+                    Console.WriteLine("recording off");
+                    ((ITagVideoControl)camera).TagVideo(DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+                    Thread.Sleep(2000);
+                    Console.WriteLine("tagged");
+                    break;
+                case "clips":
+                    IClipCollection clips = ((IClipSearch)camera).Search(DateTime.UtcNow.AddHours(-3), DateTime.UtcNow, false);
+                    for (int i = 0; i < clips.ClipCount; i++)
+                    {
+                        IClip clip = clips.get_Clip(i);
+                        Console.WriteLine("clip {0:s}Z - {1:s}Z", clip.StartDateTime, clip.EndDateTime);
+                    }
+                    break;
+            }
+        }
+
+        static void PrintPresets(IPTZPresetSettings presets)
+        {
+            for (int i = 0; i < presets.PTZPresetCount; i++)
+            {
+                Console.WriteLine("preset {0}: {1} ({2})", presets.get_PTZPreset(i).Number, presets.get_PTZPreset(i).Description, presets[i].UniqueReference);
+            }
         }
 
         public static List<string> ConfigPages(object configurable)

@@ -2365,9 +2365,7 @@ namespace QUARIRIA.ZallaRio
             if (iPConnectionSettings == null)
                 return;
 
-            // The extended camera list is requested with Bearer as the auth type, whatever
-            // authType is current.
-            WaveServerAPIClient cameraClient = new WaveServerAPIClient(iPConnectionSettings.IPAddress, iPConnectionSettings.Username, iPConnectionSettings.Password, "Bearer", "https");
+            WaveServerAPIClient cameraClient = new WaveServerAPIClient(iPConnectionSettings.IPAddress, iPConnectionSettings.Username, iPConnectionSettings.Password, authType, "https");
             var resultCamera = cameraClient.getCamerasEx(m_videoChannel.TrimBrackets());
             DebugLog("getCamerasEx:" + resultCamera.ErrorMessage);
             if (resultCamera.Error == WaveErrorResults.STATUS_OK && resultCamera.Cameras != null && resultCamera.Cameras.Length > 0)
@@ -2569,10 +2567,9 @@ namespace QUARIRIA.ZallaRio
                 int index = 0;
                 foreach(var preset in presetResult.Response.reply)
                 {
-                    // Local preset numbers come from index, which is never incremented, so every
-                    // fetched preset is numbered 0. Lookups by number therefore match the first
-                    // entry, while lookups by reference use the server id.
-                    PTZTours.PTZPresetData newPreset = new QUARIRIA.ZallaRio.PTZTours.PTZPresetData(preset.name, index);
+                    // Local preset numbers are the positions in the server's list, from 0; lookups by
+                    // reference use the server id.
+                    PTZTours.PTZPresetData newPreset = new QUARIRIA.ZallaRio.PTZTours.PTZPresetData(preset.name, index++);
                     newPreset.UniqueReference = preset.id;
                     newPreset.PresetId = preset.id;
                     this.m_ptzPresets.Add(newPreset);
