@@ -17,8 +17,10 @@ key.SetValue("CurrentMinorVersionNumber", 0, Microsoft.Win32.RegistryValueKind.D
 key.SetValue("CurrentBuildNumber", "19045");
 key.Close();'
 
-# Native stand-ins: the Windows API (stubs/WinApi), copied beside the programs by their builds.
+# Native stand-ins: the Windows API (stubs/WinApi) and the player (stubs/PlayManagerDll), copied
+# beside the programs by their builds.
 gcc -shared -fPIC -O2 -o stubs/WinApi/libwinapi.so stubs/WinApi/winapi.c -ldl
+gcc -shared -fPIC -O2 -o stubs/PlayManagerDll/libPlayManagerDll.so stubs/PlayManagerDll/playmanager.c
 
 # The WAVE server stand-in's certificate for localhost (stubs/certs), trusted by Mono: cert-sync of
 # the system bundle with it appended (a bundle of that certificate alone would remove all others).

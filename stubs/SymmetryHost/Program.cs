@@ -6,6 +6,7 @@
 //   server <host:port> <user> <password> [seconds]   connect, cameras, pages, save and load
 //   alarms <host:port> <user> <password> <seconds> [all]   txn providers raising alarms (all: every type enabled)
 //   camera|ptz|presets|recording|clips <host:port> <user> <password> <channel>   a camera's jobs
+//   video <host:port> <user> <password> <channel> <export folder> [screenshot.png]   VideoControl in a window
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -69,8 +70,11 @@ namespace SymmetryHost
                 case "clips":
                     RunCamera(verb, CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4]));
                     return 0;
+                case "video":
+                    RunVideo(CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4]), args[5], args.Length > 6 ? args[6] : null);
+                    return 0;
                 default:
-                    Console.Error.WriteLine("usage: SymmetryHost.exe register|unregister|types | server|alarms <host:port> <user> <password> [seconds] | camera|ptz|presets|recording|clips <host:port> <user> <password> <channel>");
+                    Console.Error.WriteLine("usage: SymmetryHost.exe register|unregister|types | video <host:port> <user> <password> <channel> <folder> [screenshot] | server|alarms <host:port> <user> <password> [seconds] | camera|ptz|presets|recording|clips <host:port> <user> <password> <channel>");
                     return 2;
             }
         }
@@ -191,6 +195,96 @@ namespace SymmetryHost
             }
         }
 
+        /// <summary>
+        /// The video window of a camera, created by its ProgId as the host's video wrapper does.
+        /// </summary>
+        public static Control CreateVideoControl()
+        {
+            Type type = PluginAssembly.GetTypes().First(t => ((ProgIdAttribute)Attribute.GetCustomAttribute(t, typeof(ProgIdAttribute)))?.Value == "QUARIRIA.ZallaRio.VideoControl");
+            return (Control)Activator.CreateInstance(type);
+        }
+
+        /// <summary>
+        /// Shows a VideoControl in a window and drives it through the host's video interfaces:
+        /// live, recorded playback, timeline, pause and resume, speed, audio and an export.
+        /// </summary>
+        static void RunVideo(object camera, string folder, string screenshot)
+        {
+            Form form = new Form { Text = "Video", Width = 640, Height = 400 };
+            Control video = CreateVideoControl();
+            video.Dock = DockStyle.Fill;
+            form.Controls.Add(video);
+            form.Shown += (s, e) => WithoutSynchronizationContext(() =>
+            {
+                SymVideo.IVideo ivideo = (SymVideo.IVideo)video;
+                ivideo.Camera = camera;
+                ivideo.PlayLive();
+                Console.WriteLine("live: initialised {0}, paused {1}, frame time {2:s}", ivideo.IsVideoInitialised(), ((SymVideo.IVideoState)video).IsVideoPaused, ivideo.GetFrameTime());
+                SaveScreenshot(form, screenshot);
+
+                DateTime start = DateTime.UtcNow.AddMinutes(-58);
+                ((SymVideo.IRecordedVideo)video).PlayRecorded(start, start.AddMinutes(5));
+                Console.WriteLine("playback: frame time {0:s}", ivideo.GetFrameTime().ToUniversalTime());
+                ((SymVideo.ITimelineIntegration)video).AdjustTimeFrame(start.AddMinutes(2), true);
+                Console.WriteLine("timeline: frame time {0:s}", ivideo.GetFrameTime().ToUniversalTime());
+                ivideo.Pause();
+                Console.WriteLine("paused {0}", ((SymVideo.IVideoState)video).IsVideoPaused);
+                ivideo.Resume();
+                Console.WriteLine("resumed, paused {0}", ((SymVideo.IVideoState)video).IsVideoPaused);
+                ((SymVideo.IVideoPlayback)video).IncreaseSpeed();
+                Console.WriteLine("speed {0}", ((SymVideo.IVideoPlayback)video).PlaybackSpeed);
+                ((SymVideo.IVideoPlayback)video).DecreaseSpeed();
+                Console.WriteLine("speed {0}", ((SymVideo.IVideoPlayback)video).PlaybackSpeed);
+
+                SymVideo.IAudio audio = (SymVideo.IAudio)video;
+                audio.ListenToAudio();
+                Console.WriteLine("audio {0}, muted {1}", audio.IsAudio(), audio.IsMuted());
+                audio.MuteAudio();
+                Console.WriteLine("muted {0}", audio.IsMuted());
+
+                IExportVideo export = (IExportVideo)video;
+                export.ExportVideo(start, start.AddMinutes(1), folder);
+                for (int i = 0; i < 100 && !export.ExportCompleted; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(100);
+                }
+                Console.WriteLine("export: completed {0}, successful {1}, {2}", export.ExportCompleted, export.ExportSuccessful, export.ExportMessage);
+                form.Close();
+            });
+            Application.Run(form);
+        }
+
+        /// <summary>
+        /// Runs host calls on the window's thread without its synchronization context: Mono's
+        /// HttpWebRequest completes on that context, which the plug-in's blocking waits would hold.
+        /// </summary>
+        public static void WithoutSynchronizationContext(Action action)
+        {
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+        }
+
+        static void SaveScreenshot(Form form, string path)
+        {
+            if (path == null) return;
+            Application.DoEvents();
+            using (var bitmap = new System.Drawing.Bitmap(form.Width, form.Height))
+            using (var graphics = System.Drawing.Graphics.FromImage(bitmap))
+            {
+                graphics.CopyFromScreen(form.Location, System.Drawing.Point.Empty, form.Size);
+                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+            }
+        }
+
         static void PrintPresets(IPTZPresetSettings presets)
         {
             for (int i = 0; i < presets.PTZPresetCount; i++)
@@ -266,7 +360,7 @@ namespace SymmetryHost
             }
             // The pages load once the window is up; the window, and any message box a page
             // opened, closes after the given seconds.
-            form.Shown += (s, e) =>
+            form.Shown += (s, e) => WithoutSynchronizationContext(() =>
             {
                 foreach (Control page in pages)
                 {
@@ -274,7 +368,7 @@ namespace SymmetryHost
                     ((IActivateConfigPage)page).Activate();
                     Console.WriteLine("page " + ((IConfigPage)page).Caption + " shown");
                 }
-            };
+            });
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = seconds * 1000 };
             timer.Tick += (s, e) =>
             {

@@ -11,6 +11,7 @@
 #include <stdint.h>
 #include <stdio.h>
 #include <string.h>
+#include <strings.h>
 #include <unistd.h>
 
 int AllocConsole(void) { return 1; }
@@ -43,15 +44,19 @@ void *LoadLibraryW(const uint16_t *name)
 {
     char path[1024], so[1100];
     size_t n = 0;
-    for (; name && name[n] && n < sizeof(path) - 1; n++) path[n] = (char)(name[n] < 128 ? name[n] : '_');
+    for (; name && name[n] && n < sizeof(path) - 1; n++) path[n] = (char)(name[n] == '\\' ? '/' : name[n] < 128 ? name[n] : '_');
     path[n] = 0;
     void *lib = dlopen(path, RTLD_NOW);
     if (lib) return lib;
-    const char *base = strrchr(path, '/');
-    if (!base) base = strrchr(path, '\\');
+    /* "dir/X.dll" is looked for as "dir/libX.so", then as "libX.so" on the library path. */
+    char *base = strrchr(path, '/');
+    size_t dir = base ? (size_t)(base - path + 1) : 0;
     base = base ? base + 1 : path;
     size_t len = strlen(base);
     if (len > 4 && strcasecmp(base + len - 4, ".dll") == 0) len -= 4;
+    snprintf(so, sizeof(so), "%.*slib%.*s.so", (int)dir, path, (int)len, base);
+    lib = dlopen(so, RTLD_NOW);
+    if (lib) return lib;
     snprintf(so, sizeof(so), "lib%.*s.so", (int)len, base);
     return dlopen(so, RTLD_NOW);
 }

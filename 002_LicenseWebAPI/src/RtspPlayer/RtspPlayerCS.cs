@@ -218,8 +218,8 @@ namespace RtspPlayer
         }
 
         /// <summary>
-        /// Does nothing until PlayerCreate has succeeded. Strings go to native code as UTF-8 bytes,
-        /// and a null argument throws in GetBytes. The value 4 is passed as the media protocol
+        /// Does nothing until PlayerCreate has succeeded. Strings go to native code as
+        /// NUL-terminated UTF-8 bytes, and a null argument throws in GetBytes. The value 4 is passed as the media protocol
         /// type.
         /// </summary>
         public void ConnectionInfo_Set(string address, int port, int httpPort, string userId, string pass, string url, string authScheme = "Basic")
@@ -229,11 +229,11 @@ namespace RtspPlayer
                 return;
             }
 
-            byte[] buffAddress = Encoding.UTF8.GetBytes(address);
-            byte[] buffID = Encoding.UTF8.GetBytes(userId);
-            byte[] buffPW = Encoding.UTF8.GetBytes(pass);
-            byte[] buffUrl = Encoding.UTF8.GetBytes(url);
-            byte[] buffScheme = Encoding.UTF8.GetBytes(authScheme);
+            byte[] buffAddress = Encoding.UTF8.GetBytes(address + "\0");
+            byte[] buffID = Encoding.UTF8.GetBytes(userId + "\0");
+            byte[] buffPW = Encoding.UTF8.GetBytes(pass + "\0");
+            byte[] buffUrl = Encoding.UTF8.GetBytes(url + "\0");
+            byte[] buffScheme = Encoding.UTF8.GetBytes(authScheme + "\0");
             PlayManager_ConnectionInfo_Set(m_hSystem, buffAddress, port, httpPort, buffID, buffPW, buffUrl, 4, buffScheme);
         }
         /// <summary>

@@ -296,8 +296,8 @@ namespace RtspPlayer
         }
 
         /// <summary>
-        /// Has no effect until PlayerCreate has succeeded. Strings are handed over as UTF-8 bytes,
-        /// so non-ASCII user names and passwords keep their characters.
+        /// Has no effect until PlayerCreate has succeeded. Strings are handed over as NUL-terminated
+        /// UTF-8 bytes, so non-ASCII user names and passwords keep their characters.
         /// </summary>
         public void ConnectionInfo_Set(string address, int port, int httpPort, string userId, string pass, string url)
         {
@@ -305,10 +305,10 @@ namespace RtspPlayer
             {
                 return;
             }
-            byte[] _address = Encoding.UTF8.GetBytes(address);
-            byte[] _userId = Encoding.UTF8.GetBytes(userId);
-            byte[] _pass = Encoding.UTF8.GetBytes(pass);
-            byte[] _url = Encoding.UTF8.GetBytes(url);
+            byte[] _address = Encoding.UTF8.GetBytes(address + "\0");
+            byte[] _userId = Encoding.UTF8.GetBytes(userId + "\0");
+            byte[] _pass = Encoding.UTF8.GetBytes(pass + "\0");
+            byte[] _url = Encoding.UTF8.GetBytes(url + "\0");
             PlayManager_ConnectionInfo_Set(m_hSystem, _address, port, httpPort, _userId, _pass, _url);
         }
 
