@@ -24,7 +24,7 @@ public class VideoTests
             form.Show();
             Application.DoEvents();
             ((IVideo)video).Camera = camera;
-            SymmetryHost.Program.WithoutSynchronizationContext(() => action(video));
+            action(video);
             form.Close();
         }
     }

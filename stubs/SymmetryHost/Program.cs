@@ -7,6 +7,7 @@
 //   alarms <host:port> <user> <password> <seconds> [all]   txn providers raising alarms (all: every type enabled)
 //   camera|ptz|presets|recording|clips <host:port> <user> <password> <channel>   a camera's jobs
 //   video <host:port> <user> <password> <channel> <export folder> [screenshot.png]   VideoControl in a window
+//   tours <host:port> <user> <password> <channel>   the PTZ Tours page, used as a person would
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +28,17 @@ namespace SymmetryHost
     {
         public const string PluginCategory = "{18A359CD-5881-4569-A8FE-2B02FA5D2256}";
         public static readonly Assembly PluginAssembly = typeof(QUARIRIA.ZallaRio.Plugin).Assembly;
+
+        static Program()
+        {
+            // The plug-in's blocking calls each hold a pool thread while they wait; a host's pool
+            // grows for them, Mono's only slowly.
+            ThreadPool.SetMinThreads(64, 64);
+            // Mono's HttpWebRequest completes on the synchronization context of its caller, which
+            // the plug-in's blocking waits on the window's thread would hold: the windows run
+            // without one.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+        }
 
         public static int Main(string[] args)
         {
@@ -69,6 +81,14 @@ namespace SymmetryHost
                 case "recording":
                 case "clips":
                     RunCamera(verb, CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4]));
+                    return 0;
+                case "tours":
+                    object tourCamera = CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4]);
+                    RunTours(tourCamera, Console.Out);
+                    PropertyBag tourBag = new PropertyBag();
+                    ((ISMSItemPropertyBagStorage)tourCamera).Save(tourBag);
+                    IPTZPresetTours loadedTours = (IPTZPresetTours)CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4], tourBag);
+                    Console.WriteLine("camera saved and loaded with {0} tour(s): {1}", loadedTours.PTZPresetTourCount, loadedTours.PTZPresetTourCount > 0 ? loadedTours[0].Description : "");
                     return 0;
                 case "video":
                     RunVideo(CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4]), args[5], args.Length > 6 ? args[6] : null);
@@ -214,7 +234,7 @@ namespace SymmetryHost
             Control video = CreateVideoControl();
             video.Dock = DockStyle.Fill;
             form.Controls.Add(video);
-            form.Shown += (s, e) => WithoutSynchronizationContext(() =>
+            form.Shown += (s, e) =>
             {
                 SymVideo.IVideo ivideo = (SymVideo.IVideo)video;
                 ivideo.Camera = camera;
@@ -251,26 +271,105 @@ namespace SymmetryHost
                 }
                 Console.WriteLine("export: completed {0}, successful {1}, {2}", export.ExportCompleted, export.ExportSuccessful, export.ExportMessage);
                 form.Close();
-            });
+            };
             Application.Run(form);
         }
 
         /// <summary>
-        /// Runs host calls on the window's thread without its synchronization context: Mono's
-        /// HttpWebRequest completes on that context, which the plug-in's blocking waits would hold.
+        /// The PTZ Tours page of a camera, in a window, used as a person would: a preset created,
+        /// a tour added through its dialog with the preset in it, the preset renamed and called,
+        /// a jog button pressed, a second preset created and deleted; then the page is saved into
+        /// the camera.
         /// </summary>
-        public static void WithoutSynchronizationContext(Action action)
+        public static void RunTours(object camera, System.IO.TextWriter output)
         {
-            SynchronizationContext context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            try
+            string tourPage = ConfigPages(camera).First(x => new Guid(x) == new Guid("F4EE7626-786F-4209-9CB7-F59EE5E72171"));
+            Control page = (Control)Create(tourPage);
+            using (Form form = new Form { Width = 900, Height = 600 })
             {
-                action();
+                page.Dock = DockStyle.Fill;
+                form.Controls.Add(page);
+                ((IConfigPage)page).ConfigurableObject = camera;
+                form.Show();
+                Application.DoEvents();
+                // The page's dialogs are answered as the person would: the new tour's name, and yes.
+                System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 200 };
+                answer.Tick += (s, e) =>
+                {
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                    {
+                        if (dialog is QUARIRIA.ZallaRio.ConfigPages.AddTourItemUI add) add.Description = "Round trip";
+                        output.WriteLine("dialog answered: " + (dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(dialog) ?? dialog.Text));
+                        dialog.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).OfType<Button>()
+                            .FirstOrDefault(b => new[] { "OK", "Yes", "&Yes" }.Contains(b.Text))?.PerformClick();
+                    }
+                };
+                answer.Start();
+                {
+                    ((IConfigPage)page).LoadPage();
+                    ((IActivateConfigPage)page).Activate();
+                    DataGridView presets = Field<DataGridView>(page, "PresetList");
+                    output.WriteLine("presets: " + string.Join(", ", Rows(presets)));
+
+                    presets.ClearSelection();
+                    Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Lobby";
+                    Click(Field<Button>(page, "Btn_PTZ_PresetSet"));
+                    output.WriteLine("created: " + string.Join(", ", Rows(presets)));
+
+                    Click(Field<Button>(page, "btnAdd"));
+                    Select(presets, "Lobby");
+                    Click(Field<Button>(page, "btnMoveRight"));
+                    output.WriteLine("tours: " + string.Join(", ", Rows(Field<DataGridView>(page, "TourList"))) + " with " + string.Join(", ", Rows(Field<DataGridView>(page, "TourPresetList"))));
+
+                    Select(presets, "Lobby");
+                    Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Lobby door";
+                    Click(Field<Button>(page, "Btn_PTZ_PresetSet"));
+                    output.WriteLine("renamed: " + string.Join(", ", Rows(presets)));
+                    Select(presets, "Lobby door");
+                    Click(Field<Button>(page, "Btn_PTZ_PresetCall"));
+                    output.WriteLine("called: Lobby door");
+
+                    Press(page, "Btn_PTZ_Right");
+                    output.WriteLine("jogged right");
+
+                    presets.ClearSelection();
+                    Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Temporary";
+                    Click(Field<Button>(page, "Btn_PTZ_PresetSet"));
+                    Select(presets, "Temporary");
+                    Click(Field<Button>(page, "Btn_PTZ_PresetDelete"));
+                    output.WriteLine("deleted: " + string.Join(", ", Rows(presets)));
+
+                    ((IConfigPage)page).SavePage(camera);
+                    output.WriteLine("saved into the camera: {0} tour(s)", ((IPTZPresetTours)camera).PTZPresetTourCount);
+                }
+                answer.Stop();
+                form.Close();
             }
-            finally
+        }
+
+        static T Field<T>(object page, string name) => (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
+
+        /// <summary>A jog button held down and let go: its MouseDown and MouseUp handlers.</summary>
+        static void Press(object page, string button)
+        {
+            var mouse = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+            foreach (string e in new[] { "_MouseDown", "_MouseUp" })
             {
-                SynchronizationContext.SetSynchronizationContext(context);
+                page.GetType().GetMethod(button + e, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { Field<Button>(page, button), mouse });
             }
+        }
+
+        static void Click(Button button) => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
+
+        /// <summary>The descriptions of a grid's rows, as the person reads them.</summary>
+        static IEnumerable<string> Rows(DataGridView grid) => grid.Rows.Cast<DataGridViewRow>().Select(Description);
+
+        static string Description(DataGridViewRow row) => Convert.ToString(row.DataBoundItem?.GetType().GetProperty("Description")?.GetValue(row.DataBoundItem));
+
+        static void Select(DataGridView grid, string text)
+        {
+            grid.ClearSelection();
+            grid.Rows.Cast<DataGridViewRow>().First(r => Description(r) == text).Selected = true;
         }
 
         static void SaveScreenshot(Form form, string path)
@@ -360,7 +459,7 @@ namespace SymmetryHost
             }
             // The pages load once the window is up; the window, and any message box a page
             // opened, closes after the given seconds.
-            form.Shown += (s, e) => WithoutSynchronizationContext(() =>
+            form.Shown += (s, e) =>
             {
                 foreach (Control page in pages)
                 {
@@ -368,7 +467,7 @@ namespace SymmetryHost
                     ((IActivateConfigPage)page).Activate();
                     Console.WriteLine("page " + ((IConfigPage)page).Caption + " shown");
                 }
-            });
+            };
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = seconds * 1000 };
             timer.Tick += (s, e) =>
             {

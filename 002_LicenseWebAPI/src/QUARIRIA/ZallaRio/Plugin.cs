@@ -70,6 +70,9 @@ namespace QUARIRIA.ZallaRio
                 byte[] deviceIds = Encoding.ASCII.GetBytes(hex);
                 LicenseClientCS.LicenseEnvironment.ByteDeviceIds.AddRange(deviceIds);
             }
+            // The background licence refresh starts with the plug-in, once its machine identity is
+            // known; a second Plugin finds it running.
+            LicenseClientCS.LicenseClientHandler.Start();
         }
 
         public int PluginObjectCount

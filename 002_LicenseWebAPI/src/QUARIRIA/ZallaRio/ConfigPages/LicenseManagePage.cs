@@ -282,7 +282,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
 
                 return;
             }
-            MessageBoxShow(gnr.ErrorMessage);
+            MessageBoxShow(lic.ErrorMessage);
         }
 
         private void BTN_About_Click(object sender, EventArgs e)
