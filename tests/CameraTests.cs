@@ -111,3 +111,30 @@ public class CameraTests
         Assert.InRange(open.EndDateTime, DateTime.UtcNow.AddSeconds(-40), DateTime.UtcNow.AddSeconds(-20));
     }
 }
+
+[Collection("wave")]
+public class TourPageTests
+{
+    [Fact]
+    public void ToursPageEditsPresetsOnTheServerAndToursInTheCamera()
+    {
+        object server = SymmetryHost.Program.ConnectServer(Host5, User5, Password5);
+        object camera = SymmetryHost.Program.CreateCamera(server, Ptz.Trim('{', '}'));
+        var output = new System.IO.StringWriter();
+        SymmetryHost.Program.RunTours(camera, output);
+
+        var presets = new WaveServerAPIClient(Host5, User5, Password5, "Basic", "https").GetPresetsPtz(Ptz.Trim('{', '}')).Response.reply;
+        string lobby = presets.Single(p => p.name == "Lobby door").id;
+        Assert.DoesNotContain(presets, p => p.name == "Temporary");
+        Assert.Equal(lobby, (string)DeviceState(Ptz)["activePreset"]);
+        Assert.Equal("ContinuousMovePtzCommand", (string)DeviceState(Ptz)["lastPtzCommand"]["command"]);
+
+        Assert.Equal("Round trip", ((IPTZPresetTours)camera)[0].Description);
+        var bag = new PropertyBag();
+        ((ISMSItemPropertyBagStorage)camera).Save(bag);
+        IPTZPresetTours loaded = (IPTZPresetTours)SymmetryHost.Program.CreateCamera(server, Ptz.Trim('{', '}'), bag);
+        Assert.Equal(1, loaded.PTZPresetTourCount);
+        Assert.Equal("Lobby door", loaded[0][0].PTZPresetData.Description);
+        new WaveServerAPIClient(Host5, User5, Password5, "Basic", "https").RemovePresetPtz(Ptz.Trim('{', '}'), lobby);
+    }
+}

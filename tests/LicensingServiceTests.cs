@@ -14,9 +14,7 @@ public class LicensingServiceTests
 {
     static LicensingServiceTests()
     {
-        // The service opens its firewall port with netsh: the stand-in in stubs/WinTools.
-        string tools = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/WinTools"));
-        Environment.SetEnvironmentVariable("PATH", tools + ":" + Environment.GetEnvironmentVariable("PATH"));
+        WaveServerFixture.UseWindowsToolsStandIn();
     }
 
     [Fact]

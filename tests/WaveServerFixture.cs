@@ -54,6 +54,14 @@ public class WaveServerFixture : IDisposable
         }
     }
 
+    /// <summary>The licence manager service opens its firewall port with netsh: the stand-in in stubs/WinTools.</summary>
+    public static void UseWindowsToolsStandIn()
+    {
+        string tools = Path.Combine(Stubs, "WinTools");
+        if (!Environment.GetEnvironmentVariable("PATH").Contains(tools))
+            Environment.SetEnvironmentVariable("PATH", tools + ":" + Environment.GetEnvironmentVariable("PATH"));
+    }
+
     /// <summary>Waits up to five seconds for a condition that an asynchronous call makes true.</summary>
     public static bool Eventually(Func<bool> condition)
     {

@@ -8,6 +8,9 @@
 //   camera|ptz|presets|recording|clips <host:port> <user> <password> <channel>   a camera's jobs
 //   video <host:port> <user> <password> <channel> <export folder> [screenshot.png]   VideoControl in a window
 //   tours <host:port> <user> <password> <channel>   the PTZ Tours page, used as a person would
+//   licence-manage <manager host> <port>   the licence page: the manager's address applied, its answer shown
+//   licence-refresh <seconds>   the plug-in started; its background licence refresh, then the page
+//   licence-local <licence key> <licence file>   the local licence page (a control for other programs)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,6 +92,32 @@ namespace SymmetryHost
                     ((ISMSItemPropertyBagStorage)tourCamera).Save(tourBag);
                     IPTZPresetTours loadedTours = (IPTZPresetTours)CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4], tourBag);
                     Console.WriteLine("camera saved and loaded with {0} tour(s): {1}", loadedTours.PTZPresetTourCount, loadedTours.PTZPresetTourCount > 0 ? loadedTours[0].Description : "");
+                    return 0;
+                case "licence-manage":
+                    ShowLicencePage(typeof(QUARIRIA.ZallaRio.ConfigPages.LicenseManagePage), Console.Out, page =>
+                    {
+                        Field<TextBox>(page, "textBox_Server_Address").Text = args[1];
+                        Field<TextBox>(page, "textBox_Server_Port").Text = args[2];
+                        Click(Field<Button>(page, "BTN_Server_Apply"));
+                    }, "label_License_Status_Message", "label_LastUpdate_Message", "textBox_LicenseKey", "textBox_LicenseStatus");
+                    return 0;
+                case "licence-refresh":
+                    Create(typeof(QUARIRIA.ZallaRio.Plugin).GUID.ToString("B"));
+                    Thread.Sleep(int.Parse(args[1]) * 1000);
+                    ShowLicencePage(typeof(QUARIRIA.ZallaRio.ConfigPages.LicenseManagePage), Console.Out, page => { }, "label_License_Status_Message");
+                    return 0;
+                case "licence-local":
+                    ShowLicencePage(typeof(QUARIRIA.ZallaRio.ConfigPages.LicenseLocalPage), Console.Out, page =>
+                    {
+                        Console.WriteLine("licences: " + Field<System.Collections.IList>(page, "activeLicensesBindingList").Count);
+                        Field<MaskedTextBox>(page, "maskedTextBox_Manual_LicenseKey").Text = args[1];
+                        Click(Field<Button>(page, "Btn_Manual_RequestCode_Generate"));
+                        Console.WriteLine("request code: " + Field<MaskedTextBox>(page, "maskedTextBox_Manual_RequestCode").Text);
+                        Field<MaskedTextBox>(page, "maskedTextBox_Manual_ActiveCode").Text = "ZZZZZ-ZZZZZ-ZZZZZ-ZZZZZ-ZZZZZ";
+                        Click(Field<Button>(page, "Btn_Manual_License_Active"));
+                        Field<TextBox>(page, "textBox_LicenseFile_Filename").Text = args[2];
+                        Click(Field<Button>(page, "Btn_LicenseFile_License_Active"));
+                    }, "label_License_Status_Message");
                     return 0;
                 case "video":
                     RunVideo(CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4]), args[5], args.Length > 6 ? args[6] : null);
@@ -278,7 +307,7 @@ namespace SymmetryHost
         /// <summary>
         /// The PTZ Tours page of a camera, in a window, used as a person would: a preset created,
         /// a tour added through its dialog with the preset in it, the preset renamed and called,
-        /// a jog button pressed, a second preset created and deleted; then the page is saved into
+        /// a second preset created and deleted, a jog button pressed; then the page is saved into
         /// the camera.
         /// </summary>
         public static void RunTours(object camera, System.IO.TextWriter output)
@@ -292,19 +321,7 @@ namespace SymmetryHost
                 ((IConfigPage)page).ConfigurableObject = camera;
                 form.Show();
                 Application.DoEvents();
-                // The page's dialogs are answered as the person would: the new tour's name, and yes.
-                System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 200 };
-                answer.Tick += (s, e) =>
-                {
-                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
-                    {
-                        if (dialog is QUARIRIA.ZallaRio.ConfigPages.AddTourItemUI add) add.Description = "Round trip";
-                        output.WriteLine("dialog answered: " + (dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(dialog) ?? dialog.Text));
-                        dialog.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).OfType<Button>()
-                            .FirstOrDefault(b => new[] { "OK", "Yes", "&Yes" }.Contains(b.Text))?.PerformClick();
-                    }
-                };
-                answer.Start();
+                System.Windows.Forms.Timer answer = AnswerDialogs(form, output);
                 {
                     ((IConfigPage)page).LoadPage();
                     ((IActivateConfigPage)page).Activate();
@@ -329,8 +346,6 @@ namespace SymmetryHost
                     Click(Field<Button>(page, "Btn_PTZ_PresetCall"));
                     output.WriteLine("called: Lobby door");
 
-                    Press(page, "Btn_PTZ_Right");
-                    output.WriteLine("jogged right");
 
                     presets.ClearSelection();
                     Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Temporary";
@@ -338,6 +353,8 @@ namespace SymmetryHost
                     Select(presets, "Temporary");
                     Click(Field<Button>(page, "Btn_PTZ_PresetDelete"));
                     output.WriteLine("deleted: " + string.Join(", ", Rows(presets)));
+                    Press(page, "Btn_PTZ_Right");
+                    output.WriteLine("jogged right");
 
                     ((IConfigPage)page).SavePage(camera);
                     output.WriteLine("saved into the camera: {0} tour(s)", ((IPTZPresetTours)camera).PTZPresetTourCount);
@@ -345,6 +362,56 @@ namespace SymmetryHost
                 answer.Stop();
                 form.Close();
             }
+        }
+
+        /// <summary>
+        /// A licence page in a window, loaded and activated; the person's actions, then the texts
+        /// of the named controls. Message boxes are answered and printed.
+        /// </summary>
+        public static void ShowLicencePage(Type pageType, System.IO.TextWriter output, Action<Control> actions, params string[] shown)
+        {
+            Control page = (Control)Activator.CreateInstance(pageType);
+            using (Form form = new Form { Width = 800, Height = 600 })
+            {
+                page.Dock = DockStyle.Fill;
+                form.Controls.Add(page);
+                form.Show();
+                Application.DoEvents();
+                using (System.Windows.Forms.Timer answer = AnswerDialogs(form, output))
+                {
+                    ((IConfigPage)page).LoadPage();
+                    ((IActivateConfigPage)page).Activate();
+                    actions(page);
+                    foreach (string name in shown)
+                    {
+                        output.WriteLine(name + ": " + Field<Control>(page, name).Text.Replace(Environment.NewLine, " | "));
+                    }
+                }
+                ((IActivateConfigPage)page).Deactivate();
+                page.Hide();
+                form.Close();
+            }
+        }
+
+        /// <summary>
+        /// Answers the dialogs that open over a window as the person would: OK or Yes, and a name
+        /// for a new tour; prints what each said.
+        /// </summary>
+        static System.Windows.Forms.Timer AnswerDialogs(Form main, System.IO.TextWriter output)
+        {
+            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 200 };
+            answer.Tick += (s, e) =>
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != main).ToList())
+                {
+                    if (dialog is QUARIRIA.ZallaRio.ConfigPages.AddTourItemUI add) add.Description = "Round trip";
+                    output.WriteLine("dialog answered: " + (dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(dialog) ?? dialog.Text));
+                    dialog.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(c.Controls.Cast<Control>())).OfType<Button>()
+                        .FirstOrDefault(b => new[] { "OK", "Yes", "&Yes" }.Contains(b.Text))?.PerformClick();
+                }
+            };
+            answer.Start();
+            return answer;
         }
 
         static T Field<T>(object page, string name) => (T)page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(page);
@@ -359,7 +426,7 @@ namespace SymmetryHost
             }
         }
 
-        static void Click(Button button) => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
+        public static void Click(Button button) => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
 
         /// <summary>The descriptions of a grid's rows, as the person reads them.</summary>
         static IEnumerable<string> Rows(DataGridView grid) => grid.Rows.Cast<DataGridViewRow>().Select(Description);

@@ -291,7 +291,7 @@ class WaveState
     }
 
     /// <summary>
-    /// api/ptz: moves and focus are kept as the camera's last command; presets are created,
+    /// api/ptz: every command but the lists is kept as the camera's last command; presets are created,
     /// renamed, removed, activated and listed; tours are listed and activated.
     /// </summary>
     public object Ptz(IQueryCollection q)
@@ -300,7 +300,7 @@ class WaveState
         string command = q["command"].ToString();
         JsonArray presets = (c["presets"] ??= new JsonArray()).AsArray();
         JsonNode? preset = presets.FirstOrDefault(p => (string?)p!["id"] == q["presetId"].ToString());
-        c["lastPtzCommand"] = JsonSerializer.SerializeToNode(q.ToDictionary(x => x.Key, x => x.Value.ToString()));
+        if (!command.StartsWith("Get")) c["lastPtzCommand"] = JsonSerializer.SerializeToNode(q.ToDictionary(x => x.Key, x => x.Value.ToString()));
         switch (command)
         {
             case "ContinuousMovePtzCommand":
