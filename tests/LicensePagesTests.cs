@@ -61,6 +61,8 @@ public class LicensePagesTests
         {
             Page(typeof(LicenseManagePage), page => Apply(page, "localhost", "7111"));
             DateTime before = LicenseClientFile.GetInstance().LastUpdate;
+            // A plug-in created by an earlier test has the refresh running already: stopped, as at a host's start.
+            typeof(QUARIRIA.ZallaRio.Plugin).Assembly.GetType("LicenseClientCS.LicenseClientHandler").GetMethod("Stop").Invoke(null, null);
             SymmetryHost.Program.Create(typeof(QUARIRIA.ZallaRio.Plugin).GUID.ToString("B"));
             Thread.Sleep(12000);
             Assert.True(LicenseClientFile.GetInstance().LastUpdate > before);
