@@ -17,9 +17,9 @@ public class VideoTests
     static void WithVideo(bool setCamera, Action<Control> action)
     {
         object camera = setCamera ? SymmetryHost.Program.CreateCamera(SymmetryHost.Program.ConnectServer(Host5, User5, Password5), Ptz.Trim('{', '}')) : null;
+        Control video = SymmetryHost.Program.CreateVideoControl();
         using (Form form = new Form())
         {
-            Control video = SymmetryHost.Program.CreateVideoControl();
             form.Controls.Add(video);
             form.Show();
             Application.DoEvents();

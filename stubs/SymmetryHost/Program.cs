@@ -37,9 +37,14 @@ namespace SymmetryHost
             // The plug-in's blocking calls each hold a pool thread while they wait; a host's pool
             // grows for them, Mono's only slowly.
             ThreadPool.SetMinThreads(64, 64);
-            // Mono's HttpWebRequest completes on the synchronization context of its caller, which
-            // the plug-in's blocking waits on the window's thread would hold: the windows run
-            // without one.
+        }
+
+        /// <summary>
+        /// Mono's HttpWebRequest completes on the synchronization context of its caller, which the
+        /// plug-in's blocking waits on the window's thread would hold: the windows run without one.
+        /// </summary>
+        static void WindowsWithoutSynchronizationContext()
+        {
             WindowsFormsSynchronizationContext.AutoInstall = false;
         }
 
@@ -249,6 +254,7 @@ namespace SymmetryHost
         /// </summary>
         public static Control CreateVideoControl()
         {
+            WindowsWithoutSynchronizationContext();
             Type type = PluginAssembly.GetTypes().First(t => ((ProgIdAttribute)Attribute.GetCustomAttribute(t, typeof(ProgIdAttribute)))?.Value == "QUARIRIA.ZallaRio.VideoControl");
             return (Control)Activator.CreateInstance(type);
         }
@@ -259,6 +265,7 @@ namespace SymmetryHost
         /// </summary>
         static void RunVideo(object camera, string folder, string screenshot)
         {
+            WindowsWithoutSynchronizationContext();
             Form form = new Form { Text = "Video", Width = 640, Height = 400 };
             Control video = CreateVideoControl();
             video.Dock = DockStyle.Fill;
@@ -312,6 +319,7 @@ namespace SymmetryHost
         /// </summary>
         public static void RunTours(object camera, System.IO.TextWriter output)
         {
+            WindowsWithoutSynchronizationContext();
             string tourPage = ConfigPages(camera).First(x => new Guid(x) == new Guid("F4EE7626-786F-4209-9CB7-F59EE5E72171"));
             Control page = (Control)Create(tourPage);
             using (Form form = new Form { Width = 900, Height = 600 })
@@ -370,6 +378,7 @@ namespace SymmetryHost
         /// </summary>
         public static void ShowLicencePage(Type pageType, System.IO.TextWriter output, Action<Control> actions, params string[] shown)
         {
+            WindowsWithoutSynchronizationContext();
             Control page = (Control)Activator.CreateInstance(pageType);
             using (Form form = new Form { Width = 800, Height = 600 })
             {
@@ -509,6 +518,7 @@ namespace SymmetryHost
         /// </summary>
         public static void ShowPages(object configurable, IEnumerable<string> pageClasses, int seconds)
         {
+            WindowsWithoutSynchronizationContext();
             Form form = new Form { Text = "Configuration", Width = 640, Height = 480 };
             TabControl tabs = new TabControl { Dock = DockStyle.Fill };
             form.Controls.Add(tabs);
