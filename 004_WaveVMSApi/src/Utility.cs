@@ -31,6 +31,19 @@ namespace WaveVMSApi
         }
 
         /// <summary>
+        /// The Authorization parameter of a client: for Basic, Base64 of "user:password"; for
+        /// Bearer, the session token (empty before a session).
+        /// </summary>
+        public static string GetAuthorizationParam(string authType, string username, string password, UserSessionDto session)
+        {
+            if (authType == "Basic")
+            {
+                return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(username + ":" + password));
+            }
+            return session != null ? session.token : "";
+        }
+
+        /// <summary>
         /// "5.1.0.37133" gives { "5", "1", "0", "37133" }.
         /// </summary>
         public static string[] GetVersionFromVersionString(string version)

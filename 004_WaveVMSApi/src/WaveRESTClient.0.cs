@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace WaveVMSApi
@@ -34,16 +33,9 @@ namespace WaveVMSApi
             return _AuthType;
         }
 
-        /// <summary>
-        /// Basic: Base64 of "user:password"; Bearer: the session token (empty before a session).
-        /// </summary>
         public string GetAuthorizationParam()
         {
-            if (_AuthType == "Basic")
-            {
-                return Convert.ToBase64String(Encoding.UTF8.GetBytes(Username + ":" + Password));
-            }
-            return Session != null ? Session.token : "";
+            return Utility.GetAuthorizationParam(_AuthType, Username, Password, Session);
         }
 
         /// <summary>
