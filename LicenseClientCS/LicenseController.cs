@@ -55,7 +55,8 @@ namespace LicenseClientCS
 
         /// <summary>
         /// Every licence of hta.lic for the product (all when productCode is empty), with the
-        /// file's Created date and the counts by status.
+        /// file's Created date and the counts by status. An entry that doesn't decrypt counts for
+        /// nothing.
         /// </summary>
         public static LicenseEntireResource GetLicenses(string productCode)
         {
@@ -66,7 +67,7 @@ namespace LicenseClientCS
             foreach (LicenseFileInfo file in lics.ToList())
             {
                 LicenseFileModel model = Decrypt(file.LicenseFile);
-                if (!string.IsNullOrEmpty(productCode) && model != null && model.ProductCode != productCode)
+                if (model == null || (!string.IsNullOrEmpty(productCode) && model.ProductCode != productCode))
                 {
                     continue;
                 }

@@ -133,6 +133,8 @@ public class TourPageTests
         var bag = new PropertyBag();
         ((ISMSItemPropertyBagStorage)camera).Save(bag);
         IPTZPresetTours loaded = (IPTZPresetTours)SymmetryHost.Program.CreateCamera(server, Ptz.Trim('{', '}'), bag);
+        SymmetryHost.Program.ReopenTours(loaded, output);
+        Assert.Contains("tours: Round trip with Lobby door", output.ToString());
         Assert.Equal(1, loaded.PTZPresetTourCount);
         Assert.Equal("Lobby door", loaded[0][0].PTZPresetData.Description);
         new WaveServerAPIClient(Host5, User5, Password5, "Basic", "https").RemovePresetPtz(Ptz.Trim('{', '}'), lobby);

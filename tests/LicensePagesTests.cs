@@ -113,6 +113,7 @@ public class LicensePagesTests
         string requestCode = null;
         string shown = Page(typeof(LicenseLocalPage), page =>
         {
+            ((TabControl)page.Controls.Find("tabControl_Activation", true)[0]).SelectedTab = (TabPage)page.Controls.Find("tabPage_Manual", true)[0];
             page.Controls.Find("maskedTextBox_Manual_LicenseKey", true)[0].Text = "10000-10000-10000-10000-10000";
             SymmetryHost.Program.Click((Button)page.Controls.Find("Btn_Manual_RequestCode_Generate", true)[0]);
             requestCode = page.Controls.Find("maskedTextBox_Manual_RequestCode", true)[0].Text;

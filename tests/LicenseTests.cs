@@ -31,6 +31,7 @@ public class LicenseTests
         Assert.Equal(key.ProductCode, model.ProductCode);
         Assert.Equal(request.TargetMachineId, model.MachineCode);
         Assert.Null(helper.DecodeActivationCode("ZZZZZ-ZZZZZ", model));
+        Assert.Equal("The request code is not valid", LicenseClientCS.Local.LicenseErrorHelper.GetInstance().Message(645));
     }
 
     [Fact]

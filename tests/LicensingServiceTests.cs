@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using LicenseClientCS;
 using LicenseWebAPI.Controllers.Models;
@@ -17,9 +19,32 @@ public class LicensingServiceTests
         WaveServerFixture.UseWindowsToolsStandIn();
     }
 
+    /// <summary>The HTTP status of a POST to the service, or 0 when it gives no answer.</summary>
+    static int Post(string route, string authorization, string body)
+    {
+        var request = (HttpWebRequest)WebRequest.Create("http://localhost:7111/api/" + route);
+        request.Method = "POST";
+        request.Timeout = 5000;
+        request.Headers["Authorization"] = authorization;
+        byte[] data = Encoding.UTF8.GetBytes(body);
+        using (Stream stream = request.GetRequestStream()) stream.Write(data, 0, data.Length);
+        try
+        {
+            using (var response = (HttpWebResponse)request.GetResponse()) return (int)response.StatusCode;
+        }
+        catch (WebException e)
+        {
+            return e.Response == null ? 0 : (int)((HttpWebResponse)e.Response).StatusCode;
+        }
+    }
+
     [Fact]
     public void ServiceAnswersLicenceChecksOfClientsThatHoldANonce()
     {
+        LicenseMasterFile lics = LicenseMasterFile.Create();
+        lics.Read();
+        lics.Add(new LicenseFileInfo { LicenseKey = "UNREADABLE", LicenseFile = Convert.ToBase64String(Encoding.UTF8.GetBytes("no licence")), LicenseStatus = "Activated" });
+        lics.Save();
         HVALManagerService.ServiceStartUp();
         try
         {
@@ -33,6 +58,16 @@ public class LicensingServiceTests
             LicenseEntireResource local = LicenseController.GetLicenses("SSIC");
             Assert.Equal(local.Created, check.Created);
             Assert.Equal(local.Licenses.Count, check.Licenses.Count);
+            foreach (string product in new[] { "SSIC", "XXXX" })
+            {
+                LicenseCheckInfoResult other = LicenseWebAPIClient.Create("localhost:7111", nonce.ClientId, nonce.ClientSecret, null, null, "http").getLicenseCheck(product);
+                Assert.Equal(0, other.Activated);
+                Assert.DoesNotContain(other.Licenses, x => x.LicenseKey == "UNREADABLE");
+            }
+
+            string basic = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(nonce.ClientId + ":" + nonce.ClientSecret));
+            Assert.Equal(401, Post("getLicenseCheck", "Basic not-base64!", "{}"));
+            Assert.Equal(400, Post("getLicenseCheck", basic, "not json"));
 
             Assert.Equal(401, anonymous.getLicenseCheck("SSIC").Error);
             Assert.Equal(401, LicenseWebAPIClient.Create("localhost:7111", nonce.ClientId, "wrong", null, null, "http").getLicenseCheck("SSIC").Error);
@@ -40,6 +75,9 @@ public class LicensingServiceTests
         finally
         {
             HVALManagerService.ServiceStop();
+            lics.Read();
+            lics.Remove(lics.First(x => x.LicenseKey == "UNREADABLE"));
+            lics.Save();
         }
     }
 

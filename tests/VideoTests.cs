@@ -68,10 +68,12 @@ public class VideoTests
             Assert.Equal(paused, ((IVideo)video).GetFrameTime());
             ((IVideo)video).Resume();
             Assert.False(((IVideoState)video).IsVideoPaused);
+            Assert.InRange(((IVideo)video).GetFrameTime(), paused, paused.AddSeconds(5));
 
             ((IVideoPlayback)video).IncreaseSpeed();
             ((IVideoPlayback)video).IncreaseSpeed();
             Assert.Equal(3, ((IVideoPlayback)video).PlaybackSpeed);
+            Assert.InRange(((IVideo)video).GetFrameTime(), paused, paused.AddSeconds(5));
             ((IVideoPlayback)video).DecreaseSpeed();
             Assert.Equal(2, ((IVideoPlayback)video).PlaybackSpeed);
         });
@@ -141,6 +143,8 @@ public class VideoTests
             Assert.Equal(XPlayerManagerError.ERR_SUCCESS, proxy.Playback_Pause());
             Assert.False(proxy.IsPlaying());
             Assert.InRange(proxy.GetPlayTime().Value, recorded.AddSeconds(-1), recorded.AddSeconds(1));
+            Assert.Equal(XPlayerManagerError.ERR_SUCCESS, proxy.Playback_Seek(recorded.AddMinutes(-10)));
+            Assert.InRange(proxy.GetPlayTime().Value, recorded.AddMinutes(-10).AddSeconds(-1), recorded.AddMinutes(-10).AddSeconds(1));
             proxy.Disconnect();
             proxy.ConnectionInfo_Set("localhost", 1, 1, "", "", "/");
             Assert.Equal(XPlayerManagerError.ERR_NOT_CONNECT, proxy.Connect());

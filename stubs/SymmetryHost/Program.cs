@@ -97,6 +97,7 @@ namespace SymmetryHost
                     ((ISMSItemPropertyBagStorage)tourCamera).Save(tourBag);
                     IPTZPresetTours loadedTours = (IPTZPresetTours)CreateCamera(ConnectServer(args[1], args[2], args[3]), args[4], tourBag);
                     Console.WriteLine("camera saved and loaded with {0} tour(s): {1}", loadedTours.PTZPresetTourCount, loadedTours.PTZPresetTourCount > 0 ? loadedTours[0].Description : "");
+                    ReopenTours(loadedTours, Console.Out);
                     return 0;
                 case "licence-manage":
                     ShowLicencePage(typeof(QUARIRIA.ZallaRio.ConfigPages.LicenseManagePage), Console.Out, page =>
@@ -115,6 +116,7 @@ namespace SymmetryHost
                     ShowLicencePage(typeof(QUARIRIA.ZallaRio.ConfigPages.LicenseLocalPage), Console.Out, page =>
                     {
                         Console.WriteLine("licences: " + Field<System.Collections.IList>(page, "activeLicensesBindingList").Count);
+                        Field<TabControl>(page, "tabControl_Activation").SelectedTab = Field<TabPage>(page, "tabPage_Manual");
                         Field<MaskedTextBox>(page, "maskedTextBox_Manual_LicenseKey").Text = args[1];
                         Click(Field<Button>(page, "Btn_Manual_RequestCode_Generate"));
                         Console.WriteLine("request code: " + Field<MaskedTextBox>(page, "maskedTextBox_Manual_RequestCode").Text);
@@ -280,17 +282,17 @@ namespace SymmetryHost
 
                 DateTime start = DateTime.UtcNow.AddMinutes(-58);
                 ((SymVideo.IRecordedVideo)video).PlayRecorded(start, start.AddMinutes(5));
-                Console.WriteLine("playback: frame time {0:s}", ivideo.GetFrameTime().ToUniversalTime());
+                Console.WriteLine("playback from {0:s}: frame time {1:s}", start.ToLocalTime(), ivideo.GetFrameTime());
                 ((SymVideo.ITimelineIntegration)video).AdjustTimeFrame(start.AddMinutes(2), true);
-                Console.WriteLine("timeline: frame time {0:s}", ivideo.GetFrameTime().ToUniversalTime());
+                Console.WriteLine("timeline to {0:s}: frame time {1:s}", start.AddMinutes(2).ToLocalTime(), ivideo.GetFrameTime());
                 ivideo.Pause();
                 Console.WriteLine("paused {0}", ((SymVideo.IVideoState)video).IsVideoPaused);
                 ivideo.Resume();
-                Console.WriteLine("resumed, paused {0}", ((SymVideo.IVideoState)video).IsVideoPaused);
+                Console.WriteLine("resumed, paused {0}, frame time {1:s}", ((SymVideo.IVideoState)video).IsVideoPaused, ivideo.GetFrameTime());
                 ((SymVideo.IVideoPlayback)video).IncreaseSpeed();
-                Console.WriteLine("speed {0}", ((SymVideo.IVideoPlayback)video).PlaybackSpeed);
+                Console.WriteLine("speed {0}, frame time {1:s}", ((SymVideo.IVideoPlayback)video).PlaybackSpeed, ivideo.GetFrameTime());
                 ((SymVideo.IVideoPlayback)video).DecreaseSpeed();
-                Console.WriteLine("speed {0}", ((SymVideo.IVideoPlayback)video).PlaybackSpeed);
+                Console.WriteLine("speed {0}, frame time {1:s}", ((SymVideo.IVideoPlayback)video).PlaybackSpeed, ivideo.GetFrameTime());
 
                 SymVideo.IAudio audio = (SymVideo.IAudio)video;
                 audio.ListenToAudio();
@@ -319,6 +321,56 @@ namespace SymmetryHost
         /// </summary>
         public static void RunTours(object camera, System.IO.TextWriter output)
         {
+            WithTourPage(camera, output, page =>
+            {
+                DataGridView presets = Field<DataGridView>(page, "PresetList");
+                output.WriteLine("presets: " + string.Join(", ", Rows(presets)));
+
+                presets.ClearSelection();
+                Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Lobby";
+                Click(Field<Button>(page, "Btn_PTZ_PresetSet"));
+                output.WriteLine("created: " + string.Join(", ", Rows(presets)));
+
+                Select(presets, "Lobby");
+                Click(Field<Button>(page, "btnAdd"));
+                Click(Field<Button>(page, "btnMoveRight"));
+                PrintTours(page, output);
+
+                Select(presets, "Lobby");
+                Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Lobby door";
+                Click(Field<Button>(page, "Btn_PTZ_PresetSet"));
+                output.WriteLine("renamed: " + string.Join(", ", Rows(presets)));
+                Select(presets, "Lobby door");
+                Click(Field<Button>(page, "Btn_PTZ_PresetCall"));
+                output.WriteLine("called: Lobby door");
+
+                presets.ClearSelection();
+                Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Temporary";
+                Click(Field<Button>(page, "Btn_PTZ_PresetSet"));
+                Select(presets, "Temporary");
+                Click(Field<Button>(page, "Btn_PTZ_PresetDelete"));
+                output.WriteLine("deleted: " + string.Join(", ", Rows(presets)));
+                Press(page, "Btn_PTZ_Right");
+                output.WriteLine("jogged right");
+            });
+        }
+
+        /// <summary>
+        /// The PTZ Tours page opened again on a camera: its first tour selected and printed with
+        /// its presets, and the page saved into the camera.
+        /// </summary>
+        public static void ReopenTours(object camera, System.IO.TextWriter output)
+        {
+            output.WriteLine("page opened again");
+            WithTourPage(camera, output, page =>
+            {
+                Select(Field<DataGridView>(page, "TourList"), "Round trip");
+                PrintTours(page, output);
+            });
+        }
+
+        static void WithTourPage(object camera, System.IO.TextWriter output, Action<Control> actions)
+        {
             WindowsWithoutSynchronizationContext();
             string tourPage = ConfigPages(camera).First(x => new Guid(x) == new Guid("F4EE7626-786F-4209-9CB7-F59EE5E72171"));
             Control page = (Control)Create(tourPage);
@@ -330,47 +382,18 @@ namespace SymmetryHost
                 form.Show();
                 Application.DoEvents();
                 System.Windows.Forms.Timer answer = AnswerDialogs(form, output);
-                {
-                    ((IConfigPage)page).LoadPage();
-                    ((IActivateConfigPage)page).Activate();
-                    DataGridView presets = Field<DataGridView>(page, "PresetList");
-                    output.WriteLine("presets: " + string.Join(", ", Rows(presets)));
-
-                    presets.ClearSelection();
-                    Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Lobby";
-                    Click(Field<Button>(page, "Btn_PTZ_PresetSet"));
-                    output.WriteLine("created: " + string.Join(", ", Rows(presets)));
-
-                    Click(Field<Button>(page, "btnAdd"));
-                    Select(presets, "Lobby");
-                    Click(Field<Button>(page, "btnMoveRight"));
-                    output.WriteLine("tours: " + string.Join(", ", Rows(Field<DataGridView>(page, "TourList"))) + " with " + string.Join(", ", Rows(Field<DataGridView>(page, "TourPresetList"))));
-
-                    Select(presets, "Lobby");
-                    Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Lobby door";
-                    Click(Field<Button>(page, "Btn_PTZ_PresetSet"));
-                    output.WriteLine("renamed: " + string.Join(", ", Rows(presets)));
-                    Select(presets, "Lobby door");
-                    Click(Field<Button>(page, "Btn_PTZ_PresetCall"));
-                    output.WriteLine("called: Lobby door");
-
-
-                    presets.ClearSelection();
-                    Field<TextBox>(page, "textBox_PTZ_PresetName").Text = "Temporary";
-                    Click(Field<Button>(page, "Btn_PTZ_PresetSet"));
-                    Select(presets, "Temporary");
-                    Click(Field<Button>(page, "Btn_PTZ_PresetDelete"));
-                    output.WriteLine("deleted: " + string.Join(", ", Rows(presets)));
-                    Press(page, "Btn_PTZ_Right");
-                    output.WriteLine("jogged right");
-
-                    ((IConfigPage)page).SavePage(camera);
-                    output.WriteLine("saved into the camera: {0} tour(s)", ((IPTZPresetTours)camera).PTZPresetTourCount);
-                }
+                ((IConfigPage)page).LoadPage();
+                ((IActivateConfigPage)page).Activate();
+                actions(page);
+                ((IConfigPage)page).SavePage(camera);
+                output.WriteLine("saved into the camera: {0} tour(s)", ((IPTZPresetTours)camera).PTZPresetTourCount);
                 answer.Stop();
                 form.Close();
             }
         }
+
+        static void PrintTours(Control page, System.IO.TextWriter output) =>
+            output.WriteLine("tours: " + string.Join(", ", Rows(Field<DataGridView>(page, "TourList"))) + " with " + string.Join(", ", Rows(Field<DataGridView>(page, "TourPresetList"))));
 
         /// <summary>
         /// A licence page in a window, loaded and activated; the person's actions, then the texts
@@ -435,7 +458,8 @@ namespace SymmetryHost
             }
         }
 
-        public static void Click(Button button) => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
+        /// <summary>A button pressed as a person would: nothing happens while it is disabled.</summary>
+        public static void Click(Button button) => button.PerformClick();
 
         /// <summary>The descriptions of a grid's rows, as the person reads them.</summary>
         static IEnumerable<string> Rows(DataGridView grid) => grid.Rows.Cast<DataGridViewRow>().Select(Description);

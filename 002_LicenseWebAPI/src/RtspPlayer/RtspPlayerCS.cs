@@ -550,8 +550,8 @@ namespace RtspPlayer
         }
 
         /// <summary>
-        /// Returns null when no player exists or when the native time is 0. The result counts
-        /// seconds from 1970-01-01 and has an Unspecified kind, not UTC.
+        /// Returns null when no player exists or when the native time is 0. The native time counts
+        /// seconds from 1970-01-01 UTC; the result is that time in the local zone.
         /// </summary>
         public DateTime? GetPlayTime()
         {
@@ -567,7 +567,7 @@ namespace RtspPlayer
             }
 
             DateTime playTime = new DateTime(1970, 1, 1).AddSeconds(nTime);
-            return playTime;
+            return playTime.ToLocalTime();
         }
         public int GetPlaySpeed()
         {

@@ -42,10 +42,9 @@ namespace RtspPlayer
         private DelegatePlayManager_Release PlayManager_Release = null;
 
         /// <summary>
-        /// The default of 4 for the protocol type applies whenever the call leaves it out, as
-        /// ConnectionInfo_Set does.
+        /// The default of 4 for the protocol type applies whenever the call leaves it out.
         /// </summary>
-        private delegate void DelegatePlayManager_ConnectionInfo_Set(IntPtr hSystem, byte[] szAddress, int nPort, int nHttpPort, byte[] szUserID, byte[] szPassword, byte[] szUrl, int lMediaProtocalType = 4);
+        private delegate void DelegatePlayManager_ConnectionInfo_Set(IntPtr hSystem, byte[] szAddress, int nPort, int nHttpPort, byte[] szUserID, byte[] szPassword, byte[] szUrl, int lMediaProtocalType = 4, byte[] szAuthScheme = null);
         private DelegatePlayManager_ConnectionInfo_Set PlayManager_ConnectionInfo_Set = null;
 
         private delegate int DelegatePlayManager_Connect(IntPtr hSystem, bool bForced, bool bReconnect, bool isAsync);
@@ -299,7 +298,7 @@ namespace RtspPlayer
         /// Has no effect until PlayerCreate has succeeded. Strings are handed over as NUL-terminated
         /// UTF-8 bytes, so non-ASCII user names and passwords keep their characters.
         /// </summary>
-        public void ConnectionInfo_Set(string address, int port, int httpPort, string userId, string pass, string url)
+        public void ConnectionInfo_Set(string address, int port, int httpPort, string userId, string pass, string url, string authScheme = "Basic")
         {
             if (m_hSystem == IntPtr.Zero)
             {
@@ -309,7 +308,8 @@ namespace RtspPlayer
             byte[] _userId = Encoding.UTF8.GetBytes(userId + "\0");
             byte[] _pass = Encoding.UTF8.GetBytes(pass + "\0");
             byte[] _url = Encoding.UTF8.GetBytes(url + "\0");
-            PlayManager_ConnectionInfo_Set(m_hSystem, _address, port, httpPort, _userId, _pass, _url);
+            byte[] _authScheme = Encoding.UTF8.GetBytes(authScheme + "\0");
+            PlayManager_ConnectionInfo_Set(m_hSystem, _address, port, httpPort, _userId, _pass, _url, 4, _authScheme);
         }
 
         public XPlayerManagerError Connect()
@@ -454,7 +454,7 @@ namespace RtspPlayer
 
         /// <summary>
         /// The integer speed is applied to the viewer and also passed to the media as a double. The
-        /// time is counted from 1970 using dtPlay as given, without a conversion to UTC.
+        /// time is converted to UTC, then counted in whole seconds since 1970.
         /// </summary>
         public XPlayerManagerError Playback_Play(DateTime dtPlay, Int32 nSpeed)
         {
@@ -464,7 +464,7 @@ namespace RtspPlayer
             }
 
             DateTime dt1970 = new DateTime(1970, 1, 1);
-            TimeSpan diff = dtPlay - dt1970;
+            TimeSpan diff = dtPlay.ToUniversalTime() - dt1970;
             int nUTC = (int)diff.TotalSeconds;
 
             if (m_hViewer != IntPtr.Zero)
@@ -475,7 +475,7 @@ namespace RtspPlayer
         }
 
         /// <summary>
-        /// Seconds are counted from 1970 using dtPlay as given, without a conversion to UTC.
+        /// The time is converted to UTC, then counted in whole seconds since 1970.
         /// </summary>
         public XPlayerManagerError Playback_Seek(DateTime dtPlay)
         {
@@ -485,14 +485,14 @@ namespace RtspPlayer
             }
 
             DateTime dt1970 = new DateTime(1970, 1, 1);
-            TimeSpan diff = dtPlay - dt1970;
+            TimeSpan diff = dtPlay.ToUniversalTime() - dt1970;
             int nUTC = (int)diff.TotalSeconds;
             return (XPlayerManagerError)PlayManager_MediaSeek(m_hSystem, nUTC);
         }
 
         /// <summary>
-        /// Always fast-plays forward; the time in seconds since 1970 is passed as the time
-        /// argument.
+        /// Always fast-plays forward; the time, converted to UTC, in seconds since 1970 is passed
+        /// as the time argument.
         /// </summary>
         public XPlayerManagerError Playback_FastPlay(DateTime dtPlay)
         {
@@ -502,7 +502,7 @@ namespace RtspPlayer
             }
 
             DateTime dt1970 = new DateTime(1970, 1, 1);
-            TimeSpan diff = dtPlay - dt1970;
+            TimeSpan diff = dtPlay.ToUniversalTime() - dt1970;
             int nUTC = (int)diff.TotalSeconds;
             return (XPlayerManagerError)PlayManager_MediaFastPlay(m_hSystem, true, nUTC);
         }

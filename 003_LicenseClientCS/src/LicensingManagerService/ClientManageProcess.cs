@@ -97,6 +97,7 @@ namespace LicensingManagerService
                     catch (Exception ex)
                     {
                         TraceLog(ex.ToString());
+                        context.Response.Abort();
                     }
                 }
             }
@@ -129,14 +130,20 @@ namespace LicensingManagerService
             }
             else if (route.EndsWith("/getLicenseCheck", StringComparison.OrdinalIgnoreCase))
             {
+                LicenseCheckRequest request = null;
                 if (!Authorized(context.Request.Headers["Authorization"]))
                 {
                     status = 401;
                     result = new LicenseCheckInfoResult { Error = (int)EmumLicenseError.AccessDenied, ErrorMessage = LicenseErrorHelper.GetInstance()[EmumLicenseError.AccessDenied].Description };
                 }
+                else if (!string.IsNullOrWhiteSpace(body) && (request = ReadRequest(body)) == null)
+                {
+                    status = 400;
+                    result = new LicenseCheckInfoResult { Error = (int)EmumLicenseError.BadRequest, ErrorMessage = LicenseErrorHelper.GetInstance()[EmumLicenseError.BadRequest].Description };
+                }
                 else
                 {
-                    string productCode = (string.IsNullOrWhiteSpace(body) ? null : body.FromJson<LicenseCheckRequest>())?.ProductCode;
+                    string productCode = request?.ProductCode;
                     LicenseEntireResource licenses = LicenseController.GetLicenses(productCode ?? "");
                     result = new LicenseCheckInfoResult
                     {
@@ -173,7 +180,8 @@ namespace LicensingManagerService
         }
 
         /// <summary>
-        /// True for Basic credentials of a client id and secret that getNonce issued.
+        /// True for Basic credentials of a client id and secret that getNonce issued; false for
+        /// credentials that can't be read.
         /// </summary>
         private static bool Authorized(string authorization)
         {
@@ -181,8 +189,32 @@ namespace LicensingManagerService
             {
                 return false;
             }
-            string[] pair = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6))).Split(new[] { ':' }, 2);
+            string[] pair;
+            try
+            {
+                pair = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6))).Split(new[] { ':' }, 2);
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
             return pair.Length == 2 && ManagerApiAuthorizationService.Instance().Any(x => x.ApiId == pair[0] && x.PasswordHash == Hash(pair[1]));
+        }
+
+        /// <summary>
+        /// The licence check request of a JSON body; null for a body that can't be read.
+        /// </summary>
+        private static LicenseCheckRequest ReadRequest(string body)
+        {
+            try
+            {
+                return body.FromJson<LicenseCheckRequest>();
+            }
+            catch (Exception ex)
+            {
+                TraceLog(ex.Message);
+                return null;
+            }
         }
 
         private static string Hash(string secret)

@@ -601,6 +601,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
                     // one above every number already in the list.
                     PTZPresetData pTZPresetData1 = new PTZPresetData(presetname, NewPresetDataNumber());
                     pTZPresetData1.PresetId = presetId.ToString();
+                    pTZPresetData1.UniqueReference = presetId.ToString();
 
                     m_presetItemList.Add(pTZPresetData1);
                     PresetList.Refresh();
@@ -615,6 +616,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
                     }
                     PTZPresetData pTZPresetData2 = new PTZPresetData(presetname, NewPresetDataNumber());
                     pTZPresetData2.PresetId = presetId.ToString();
+                    pTZPresetData2.UniqueReference = presetId.ToString();
 
                     m_presetItemList.Add(pTZPresetData2);
                     PresetList.Refresh();
@@ -689,6 +691,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
                         }
                         PTZPresetData pTZPresetData1 = new PTZPresetData(presetname, NewPresetDataNumber());
                         pTZPresetData1.PresetId = presetId.ToString();
+                        pTZPresetData1.UniqueReference = presetId.ToString();
 
                         m_presetItemList.Add(pTZPresetData1);
                         PresetList.Refresh();
@@ -704,6 +707,7 @@ namespace QUARIRIA.ZallaRio.ConfigPages
 
                         PTZPresetData pTZPresetData2 = new PTZPresetData(presetname, NewPresetDataNumber());
                         pTZPresetData2.PresetId = presetId.ToString();
+                        pTZPresetData2.UniqueReference = presetId.ToString();
 
                         m_presetItemList.Add(pTZPresetData2);
                         PresetList.Refresh();
