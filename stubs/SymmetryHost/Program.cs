@@ -356,8 +356,8 @@ namespace SymmetryHost
         }
 
         /// <summary>
-        /// The PTZ Tours page opened again on a camera: its first tour selected and printed with
-        /// its presets, and the page saved into the camera.
+        /// The PTZ Tours page opened again on a camera: the tour that RunTours made ("Round trip")
+        /// selected and printed with its presets, and the page saved into the camera.
         /// </summary>
         public static void ReopenTours(object camera, System.IO.TextWriter output)
         {
