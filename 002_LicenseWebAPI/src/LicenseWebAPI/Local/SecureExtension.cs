@@ -401,7 +401,6 @@ namespace LicenseWebAPI.Local
         {
             RSAPersistKeyInCSP(key);
             byte[] data = RSAEncrypt(new System.Text.UnicodeEncoding().GetBytes(plainText), key, false);
-            RSADeleteKeyInCSP(key);
             return data;
         }
         public static byte[] GetRSADecrypt(string key, byte[] encryptedData)
@@ -492,7 +491,7 @@ namespace LicenseWebAPI.Local
             byte[] result = null;
             try
             {
-                result = System.Security.Cryptography.MD5.Create(plantext).Hash;
+                result = System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(plantext));
             }
             catch (System.Exception)
             {
