@@ -10,7 +10,7 @@ namespace LicenseWebAPI.Local
             if (index < 0)
                 index = source.Length;
 
-            while (index - (step + 1) > 0)
+            while (index - step > 0)
             {
                 source = source.Insert(index - step, value);
                 index = source.IndexOf(value);
@@ -24,7 +24,7 @@ namespace LicenseWebAPI.Local
             string strCopy = string.Intern(source);
 
             int index = strCopy.Length;
-            while (index - (step + 1) > 0)
+            while (index - step > 0)
             {
                 strCopy = source.Substring(index - step, step);
                 ret.Add(strCopy);
@@ -45,7 +45,7 @@ namespace LicenseWebAPI.Local
             string strCopy = string.Intern(source);
 
             int index = strCopy.Length;
-            while (index - (step + 1) > 0)
+            while (index - step > 0)
             {
                 strCopy = source.Substring(index - step, step);
                 ret.Add(strCopy);
@@ -67,7 +67,7 @@ namespace LicenseWebAPI.Local
             string strCopy = string.Intern(source);
 
             int index = strCopy.Length;
-            while (index - (step + 1) > 0)
+            while (index - step > 0)
             {
                 strCopy = source.Substring(index - step, step);
                 ret.Add(strCopy);
