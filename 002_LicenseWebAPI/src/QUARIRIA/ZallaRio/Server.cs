@@ -638,7 +638,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
                 }
                 else
                 {
-                    this.getEventsURL(String.Format($"Event: Error={getEventsEC2Result.ErrorMessage} "), dtEventReadStart, dtEventReadEnd, "", null, null, null, 0);
+                    this.getEventsURL($"Event: Error={getEventsEC2Result.ErrorMessage} ", dtEventReadStart, dtEventReadEnd, "", null, null, null, 0);
                     if (m_onlineStatus != OnlineStatusEnum.Offline)
                     {
                         m_onlineStatus = OnlineStatusEnum.Offline;
@@ -1093,7 +1093,7 @@ public class Server : IServer, ICustomQueryInterface, IConfigurableObject, IIPCo
                 }
                 else
                 {
-                    this.getEventsURL(String.Format($"Event: Error={getEventsEC2Result.ErrorMessage} "), dtEventReadStart, dtEventReadEnd, "", null, null, null, 0);
+                    this.getEventsURL($"Event: Error={getEventsEC2Result.ErrorMessage} ", dtEventReadStart, dtEventReadEnd, "", null, null, null, 0);
                     if (m_onlineStatus != OnlineStatusEnum.Offline)
                     {
                         m_onlineStatus = OnlineStatusEnum.Offline;
