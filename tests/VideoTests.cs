@@ -76,6 +76,9 @@ public class VideoTests
             Assert.InRange(((IVideo)video).GetFrameTime(), paused, paused.AddSeconds(5));
             ((IVideoPlayback)video).DecreaseSpeed();
             Assert.Equal(2, ((IVideoPlayback)video).PlaybackSpeed);
+
+            ((IRecordedVideo)video).PlayRecorded(start.AddMinutes(3), start.AddMinutes(5));
+            Assert.InRange(((IVideo)video).GetFrameTime().ToUniversalTime(), start.AddMinutes(3).AddSeconds(-1), start.AddMinutes(3).AddSeconds(5));
         });
     }
 

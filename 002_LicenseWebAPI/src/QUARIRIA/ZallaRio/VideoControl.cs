@@ -700,6 +700,7 @@ namespace QUARIRIA.ZallaRio
         public void PlayRecorded(DateTime start, DateTime end)
         {
             _startTime = _AdjTime == null ? start.ToLocalTime() : _AdjTime.Value;
+            _AdjTime = null;
             _endTime = end.ToLocalTime();
             _playTime = _startTime;
             DebugLog("PlayRecorded() A: " + this._startTime.ToString("s") + "/" + this._startTime.ToString() +  " => B: " + this._endTime.ToString("s") + "/" + this._endTime.ToString());
@@ -885,6 +886,7 @@ namespace QUARIRIA.ZallaRio
                 {
                     StopVideo();
                     Playback(this._AdjTime.Value, this._endTime);
+                    this._AdjTime = null;
                 }
             }
 
@@ -1079,7 +1081,7 @@ namespace QUARIRIA.ZallaRio
             return encAuth;
         }
 
-        private async void doExportThread(object objParam)
+        private void doExportThread(object objParam)
         {
             ExportThreadParam param = (ExportThreadParam)objParam;
 
@@ -1098,7 +1100,7 @@ namespace QUARIRIA.ZallaRio
                 string authType = "Bearer";
 
                 WaveRESTClient wrc = new WaveRESTClient(ipconfig.IPAddress, ipconfig.Username, ipconfig.Password, "Bearer", "https");
-                var webhomeResult = await wrc.getWebHomeAsync();
+                var webhomeResult = wrc.getWebHomeAsync().GetAwaiter().GetResult();
 
                 string statisticsReportLastVersion;
                 if (webhomeResult.Error == 0)
@@ -1121,9 +1123,9 @@ namespace QUARIRIA.ZallaRio
                 {
                     WaveRESTClient restClient = new WaveRESTClient(ipconfig.IPAddress, ipconfig.Username, ipconfig.Password, "Bearer", "https");
                     restClient.Version = WaveVMSApi.Utility.GetVersionFromVersionString(statisticsReportLastVersion);
-                    BearerSessionToken = await restClient.GetSessionTokenAsync();
+                    BearerSessionToken = restClient.GetSessionTokenAsync().GetAwaiter().GetResult();
 
-                    GetDeviceRecordResult dev = await restClient.getDeviceRecordAsync(chID);
+                    GetDeviceRecordResult dev = restClient.getDeviceRecordAsync(chID).GetAwaiter().GetResult();
                     if (dev.Error == 0 && dev.Response != null)
                     {
                         chName = dev.Response.name;
@@ -1132,7 +1134,7 @@ namespace QUARIRIA.ZallaRio
                 else
                 {
                     WaveServerAPIClient wapic = new WaveServerAPIClient(ipconfig.IPAddress, ipconfig.Username, ipconfig.Password, authType, "https");
-                    getCamerasExResult cert = await wapic.getCamerasExAsync(chID);
+                    getCamerasExResult cert = wapic.getCamerasExAsync(chID).GetAwaiter().GetResult();
                     if (cert.Error == 0 && cert.Cameras != null && cert.Cameras.Length > 0)
                     {
                         chName = cert.Cameras[0].name;
