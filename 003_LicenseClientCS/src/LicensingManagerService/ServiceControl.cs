@@ -148,7 +148,7 @@ namespace LicensingManagerService
             {
                 p.StartInfo.UseShellExecute = true;
                 p.StartInfo.FileName = "net";
-                p.StartInfo.Arguments = @"start ""Symmetry Integration Server""";
+                p.StartInfo.Arguments = "start \"" + serviceName?.Replace("\"", "") + "\"";
                 p.StartInfo.CreateNoWindow = true;
                 p.StartInfo.Verb = "RunAs";
                 p.Start();
