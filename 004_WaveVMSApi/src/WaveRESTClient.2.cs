@@ -35,10 +35,10 @@ namespace WaveVMSApi
 
             var builder = new UriBuilder(new Uri(baseUri, relativeUri));
 
-            // NOTE: Workaround to test self-sign certificate.
+            // NOTE: Accept the server certificate only when it validates without errors.
             var webRequestHandler = new HttpClientHandler();
             webRequestHandler.UseDefaultCredentials = true;
-            webRequestHandler.ServerCertificateCustomValidationCallback = (requestMessage, certificate, chain, sslErrors) => { return true; };
+            webRequestHandler.ServerCertificateCustomValidationCallback = (requestMessage, certificate, chain, sslErrors) => { return sslErrors == SslPolicyErrors.None; };
 
             HttpClient client = new HttpClient(webRequestHandler);
 
@@ -48,7 +48,7 @@ namespace WaveVMSApi
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(GetAuthScheme(), GetAuthorizationParam());
                 client.Timeout = new TimeSpan(0, 0, _ConnectionTimeout / 1000);
 
-                HttpResponseMessage response = client.DeleteAsync(builder.ToString()).Result.EnsureSuccessStatusCode();
+                HttpResponseMessage response = client.DeleteAsync(builder.ToString()).GetAwaiter().GetResult().EnsureSuccessStatusCode();
 
                 var serverHeader = response.Headers.Server;
                 if (serverHeader != null)
@@ -114,10 +114,10 @@ namespace WaveVMSApi
 
             var builder = new UriBuilder(new Uri(baseUri, relativeUri));
 
-            // NOTE: Workaround to test self-sign certificate.
+            // NOTE: Accept the server certificate only when it validates without errors.
             var webRequestHandler = new HttpClientHandler();
             webRequestHandler.UseDefaultCredentials = true;
-            webRequestHandler.ServerCertificateCustomValidationCallback = (requestMessage, certificate, chain, sslErrors) => { return true; };
+            webRequestHandler.ServerCertificateCustomValidationCallback = (requestMessage, certificate, chain, sslErrors) => { return sslErrors == SslPolicyErrors.None; };
 
             HttpClient client = new HttpClient(webRequestHandler);
 
@@ -198,8 +198,8 @@ namespace WaveVMSApi
 
             request.Method = webMethod;
             request.Credentials = CredentialCache.DefaultCredentials;
-            // NOTE: Workaround to test self-sign certificate.
-            request.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback((requestMessage, certificate, chain, sslErrors) => { return (sslErrors == System.Net.Security.SslPolicyErrors.None) ? true : true; });
+            // NOTE: Accept the server certificate only when it validates without errors.
+            request.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback((requestMessage, certificate, chain, sslErrors) => { return (sslErrors == System.Net.Security.SslPolicyErrors.None) ? true : false; });
 
             request.Timeout = _ConnectionTimeout;
             request.ContinueTimeout = _ConnectionTimeout;
@@ -241,6 +241,7 @@ namespace WaveVMSApi
                         {
                             var temp = ex.Response as HttpWebResponse;
                             result.Error = (int)temp.StatusCode;
+                            ex.Response.Close();
                         }
                     }
                     else if (ex.Status != WebExceptionStatus.RequestCanceled)
@@ -262,13 +263,13 @@ namespace WaveVMSApi
                  {
                      if (timedOut)
                      {
+                         result.Error = (int)WaveApiResultError.Timeout;
+                         result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                          HttpWebRequest httpWebRequest = state as HttpWebRequest;
                          if (httpWebRequest != null)
                          {
                              httpWebRequest.Abort();
                          }
-                         result.Error = (int)WaveApiResultError.Timeout;
-                         result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                          allDone.Set();
                      }
@@ -305,10 +306,10 @@ namespace WaveVMSApi
 
             var builder = new UriBuilder(new Uri(baseUri, relativeUri));
 
-            // NOTE: Workaround to test self-sign certificate.
+            // NOTE: Accept the server certificate only when it validates without errors.
             var webRequestHandler = new HttpClientHandler();
             webRequestHandler.UseDefaultCredentials = true;
-            webRequestHandler.ServerCertificateCustomValidationCallback = (requestMessage, certificate, chain, sslErrors) => { return true; };
+            webRequestHandler.ServerCertificateCustomValidationCallback = (requestMessage, certificate, chain, sslErrors) => { return sslErrors == SslPolicyErrors.None; };
 
             HttpClient client = new HttpClient(webRequestHandler);
 
@@ -393,8 +394,8 @@ namespace WaveVMSApi
 
             request.Method = webMethod;
             request.Credentials = CredentialCache.DefaultCredentials;
-            // NOTE: Workaround to test self-sign certificate.
-            request.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback((requestMessage, certificate, chain, sslErrors) => { return (sslErrors == System.Net.Security.SslPolicyErrors.None) ? true : true; });
+            // NOTE: Accept the server certificate only when it validates without errors.
+            request.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback((requestMessage, certificate, chain, sslErrors) => { return (sslErrors == System.Net.Security.SslPolicyErrors.None) ? true : false; });
 
             request.Timeout = _ConnectionTimeout;
             request.ContinueTimeout = _ConnectionTimeout;
@@ -436,6 +437,7 @@ namespace WaveVMSApi
                         {
                             var temp = ex.Response as HttpWebResponse;
                             result.Error = (int)temp.StatusCode;
+                            ex.Response.Close();
                         }
                     }
                     else if (ex.Status != WebExceptionStatus.RequestCanceled)
@@ -457,13 +459,13 @@ namespace WaveVMSApi
                  {
                      if (timedOut)
                      {
+                         result.Error = (int)WaveApiResultError.Timeout;
+                         result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                          HttpWebRequest httpWebRequest = state as HttpWebRequest;
                          if (httpWebRequest != null)
                          {
                              httpWebRequest.Abort();
                          }
-                         result.Error = (int)WaveApiResultError.Timeout;
-                         result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                          allDone.Set();
                      }
@@ -500,10 +502,10 @@ namespace WaveVMSApi
 
             var builder = new UriBuilder(new Uri(baseUri, relativeUri));
 
-            // NOTE: Workaround to test self-sign certificate.
+            // NOTE: Accept the server certificate only when it validates without errors.
             var webRequestHandler = new HttpClientHandler();
             webRequestHandler.UseDefaultCredentials = true;
-            webRequestHandler.ServerCertificateCustomValidationCallback = (requestMessage, certificate, chain, sslErrors) => { return true; };
+            webRequestHandler.ServerCertificateCustomValidationCallback = (requestMessage, certificate, chain, sslErrors) => { return sslErrors == SslPolicyErrors.None; };
 
             HttpClient client = new HttpClient(webRequestHandler);
 
@@ -588,8 +590,8 @@ namespace WaveVMSApi
 
             request.Method = webMethod;
             request.Credentials = CredentialCache.DefaultCredentials;
-            // NOTE: Workaround to test self-sign certificate.
-            request.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback((requestMessage, certificate, chain, sslErrors) => { return (sslErrors == System.Net.Security.SslPolicyErrors.None) ? true : true; });
+            // NOTE: Accept the server certificate only when it validates without errors.
+            request.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback((requestMessage, certificate, chain, sslErrors) => { return (sslErrors == System.Net.Security.SslPolicyErrors.None) ? true : false; });
 
             request.Timeout = _ConnectionTimeout;
             request.ContinueTimeout = _ConnectionTimeout;
@@ -631,6 +633,7 @@ namespace WaveVMSApi
                         {
                             var temp = ex.Response as HttpWebResponse;
                             result.Error = (int)temp.StatusCode;
+                            ex.Response.Close();
                         }
                     }
                     else if (ex.Status != WebExceptionStatus.RequestCanceled)
@@ -652,13 +655,13 @@ namespace WaveVMSApi
                  {
                      if (timedOut)
                      {
+                         result.Error = (int)WaveApiResultError.Timeout;
+                         result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                          HttpWebRequest httpWebRequest = state as HttpWebRequest;
                          if (httpWebRequest != null)
                          {
                              httpWebRequest.Abort();
                          }
-                         result.Error = (int)WaveApiResultError.Timeout;
-                         result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                          allDone.Set();
                      }
