@@ -63,7 +63,7 @@ namespace WaveVMSApi
                 client.Timeout = new TimeSpan(0, 0, WaveRESTClient._ConnectionTimeout / 1000);
                 // EnsureSuccessStatusCode throws for any non-2xx status, so reaching the next line
                 // means the server answered with success.
-                var httpResponse = client.GetAsync(uri.ToString()).Result.EnsureSuccessStatusCode();
+                var httpResponse = client.GetAsync(uri.ToString()).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 // Server stays unset when the reply has no Server header.
                 var server = httpResponse.Headers.Server;
                 if (server != null)
@@ -302,6 +302,7 @@ namespace WaveVMSApi
                                 var response = (we.Response as HttpWebResponse);
                                 statusCode = (int)response.StatusCode;
                                 result.Error = (int)(response.StatusCode);
+                                response.Close();
                             }
                         }
                         else
@@ -326,18 +327,18 @@ namespace WaveVMSApi
                 }, request).AsyncWaitHandle,
                 (state, timedOut) =>
                 {
-                    // On timeout the request is aborted first, so the pending response callback
-                    // ends with RequestCanceled and leaves the Timeout error in place.
+                    // On timeout the Timeout error is written before the request is aborted, so
+                    // the pending response callback ends with RequestCanceled and leaves it in place.
                     if (timedOut)
                     {
+                        result.Error = (int)WaveApiResultError.Timeout;
+                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
+
                         var hwr = state as HttpWebRequest;
                         if (hwr != null)
                         {
                             hwr.Abort();
                         }
-
-                        result.Error = (int)WaveApiResultError.Timeout;
-                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                         allDone.Set();
                     }
@@ -402,7 +403,7 @@ namespace WaveVMSApi
                 client.DefaultRequestHeaders.Add("UserAgent", "Mozilla/5.0 (Windows NT 10.0; Win64; x64)");
                 client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(GetAuthScheme(), GetAuthorizationParam());
                 client.Timeout = new TimeSpan(0, 0, WaveRESTClient._ConnectionTimeout / 1000);
-                var httpResponse = client.GetAsync(uri.ToString()).Result.EnsureSuccessStatusCode();
+                var httpResponse = client.GetAsync(uri.ToString()).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 var server = httpResponse.Headers.Server;
                 if (server != null)
                 {
@@ -602,6 +603,7 @@ namespace WaveVMSApi
                                 var response = (we.Response as HttpWebResponse);
                                 statusCode = (int)response.StatusCode;
                                 result.Error = (int)(response.StatusCode);
+                                we.Response.Close();
                             }
                         }
                         else
@@ -628,14 +630,13 @@ namespace WaveVMSApi
                     // and leave this Timeout error unchanged.
                     if (timedOut)
                     {
+                        result.Error = (int)WaveApiResultError.Timeout;
+                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         var hwr = state as HttpWebRequest;
                         if (hwr != null)
                         {
                             hwr.Abort();
                         }
-
-                        result.Error = (int)WaveApiResultError.Timeout;
-                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                         allDone.Set();
                     }
