@@ -53,7 +53,7 @@ namespace WaveVMSApi
                 client.Timeout = new TimeSpan(0, 0, ConnectionTimeout / 1000);
                 // EnsureSuccessStatusCode turns any non-2xx status into an HttpRequestException,
                 // so failed status codes reach the status-code scan in the catch.
-                var response = client.GetAsync(targerUri.ToString()).Result.EnsureSuccessStatusCode();
+                var response = client.GetAsync(targerUri.ToString()).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 // Some servers send no Server header. In that case Server keeps its default value.
                 if (response.Headers.Server != null)
                 {
@@ -274,6 +274,7 @@ namespace WaveVMSApi
                                 HttpWebResponse httpResponse = webex.Response as HttpWebResponse;
                                 HttpStatusCode statusCode = httpResponse.StatusCode;
                                 result.Error = (int)httpResponse.StatusCode;
+                                webex.Response.Close();
                             }
                         }
                         else if (webex.Status != WebExceptionStatus.RequestCanceled) // RequestCancelled == Abort is called or RequestTimedOut occured
@@ -303,14 +304,13 @@ namespace WaveVMSApi
                     // ConnectionTimeout milliseconds passed. Only the timed-out case acts here.
                     if (timedOut)
                     {
-                        HttpWebRequest requestState = state as HttpWebRequest;
-                        if (requestState != null)
-                            requestState.Abort();
-
                         // The timeout result is written before Set, so the waiting thread sees
                         // code 14 once it wakes.
                         result.Error = 14;
                         result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
+                        HttpWebRequest requestState = state as HttpWebRequest;
+                        if (requestState != null)
+                            requestState.Abort();
 
                         allDone.Set();
                     }
@@ -354,7 +354,7 @@ namespace WaveVMSApi
                 // Milliseconds are cut to whole seconds, so values under 1000 make the timeout
                 // assignment throw and fall into the general catch.
                 client.Timeout = new TimeSpan(0, 0, ConnectionTimeout / 1000);
-                var response = client.GetAsync(targerUri.ToString()).Result.EnsureSuccessStatusCode();
+                var response = client.GetAsync(targerUri.ToString()).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 if (response.Headers.Server != null)
                 {
                     result.Server = response.Headers.Server.ToString();
@@ -555,6 +555,7 @@ namespace WaveVMSApi
                                 HttpWebResponse httpResponse = webex.Response as HttpWebResponse;
                                 HttpStatusCode statusCode = httpResponse.StatusCode;
                                 result.Error = (int)httpResponse.StatusCode;
+                                webex.Response.Close();
                             }
                         }
                         else if (webex.Status != WebExceptionStatus.RequestCanceled) // RequestCancelled == Abort is called or RequestTimedOut occured
@@ -581,12 +582,11 @@ namespace WaveVMSApi
                     // request's wait handle is signalled first.
                     if (timedOut)
                     {
+                        result.Error = 14;
+                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         HttpWebRequest requestState = state as HttpWebRequest;
                         if (requestState != null)
                             requestState.Abort();
-
-                        result.Error = 14;
-                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                         allDone.Set();
                     }
@@ -631,7 +631,7 @@ namespace WaveVMSApi
                 // As elsewhere, the integer division gives whole seconds, so 1999 becomes 1
                 // second.
                 client.Timeout = new TimeSpan(0, 0, ConnectionTimeout / 1000);
-                var response = client.GetAsync(targerUri.ToString()).Result.EnsureSuccessStatusCode();
+                var response = client.GetAsync(targerUri.ToString()).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 if (response.Headers.Server != null)
                 {
                     result.Server = response.Headers.Server.ToString();
