@@ -212,6 +212,7 @@ namespace WaveVMSApi
                             {
                                 result.Error = (int)httpopen.StatusCode;
                             }
+                            e.Response.Close();
                         }
                     }
                     else if (e.Status != WebExceptionStatus.RequestCanceled)
@@ -237,6 +238,8 @@ namespace WaveVMSApi
                 // handle is signalled in time, timedOut is false and nothing is done.
                 if (timedOut)
                 {
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     HttpWebRequest request = state as HttpWebRequest;
                     if (request != null)
                     {
@@ -244,8 +247,6 @@ namespace WaveVMSApi
                         // which the response callback deliberately ignores.
                         request.Abort();
                     }
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     allDone.Set();
                 }
                 return;
@@ -292,7 +293,7 @@ namespace WaveVMSApi
                 client.Timeout = new TimeSpan(0, 0, _ConnectionTimeout / 1000); //add timeout in timespan
                 // This is the blocking form of the HttpClient path. Errors map the same way as in
                 // the async methods.
-                HttpResponseMessage response = client.GetAsync(builder.ToString()).Result;
+                HttpResponseMessage response = client.GetAsync(builder.ToString()).GetAwaiter().GetResult();
                 response.EnsureSuccessStatusCode();
                 //get the response headers here if you want to retain server information for some reason
                 var head = response.Headers.Server;
@@ -492,6 +493,7 @@ namespace WaveVMSApi
                             {
                                 result.Error = (int)httpopen.StatusCode;
                             }
+                            e.Response.Close();
                         }
                     }
                     else if (e.Status != WebExceptionStatus.RequestCanceled)
@@ -511,13 +513,13 @@ namespace WaveVMSApi
             {
                 if (timedOut)
                 {
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     HttpWebRequest request = state as HttpWebRequest;
                     if (request != null)
                     {
                         request.Abort();
                     }
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     allDone.Set();
                 }
                 return;
