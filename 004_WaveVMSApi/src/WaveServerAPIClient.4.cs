@@ -6,6 +6,7 @@ using System.Net;
 using System.IO;
 using System.Threading.Tasks;
 using System.Net.Http;
+using System.Globalization;
 
 namespace WaveVMSApi
 {
@@ -36,7 +37,7 @@ namespace WaveVMSApi
                 { "cameraId", cameraId },
                 { "command", "ActivatePresetPtzCommand" },
                 { "presetId", presetId },
-                { "speed", speed.ToString("N1") },
+                { "speed", speed.ToString(CultureInfo.InvariantCulture) },
             };
 
             // The dictionary is filled just above, so this condition is always true and the query
@@ -131,6 +132,7 @@ namespace WaveVMSApi
                                         default:
                                             var http_response = webException.Response as HttpWebResponse;
                                             result.Error = (int)http_response.StatusCode;
+                                            http_response.Close();
                                             break;
                                     }
                             }
@@ -159,6 +161,10 @@ namespace WaveVMSApi
                         // result.
                         if (timedOut)
                         {
+                            // The timeout text comes from the shared error dictionary, so it
+                            // matches the text used by the asynchronous variant.
+                            result.Error = (int)WaveHttpResponse.Timeout;
+                            result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                             HttpWebRequest request = (state as HttpWebRequest);
                             if (request != null)
                             {
@@ -168,11 +174,6 @@ namespace WaveVMSApi
                                 // here is not overwritten.
                                 request.Abort();
                             }
-
-                            // The timeout text comes from the shared error dictionary, so it
-                            // matches the text used by the asynchronous variant.
-                            result.Error = (int)WaveHttpResponse.Timeout;
-                            result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                             allDone.Set();
                         }
@@ -199,7 +200,7 @@ namespace WaveVMSApi
                 { "cameraId", cameraId },
                 { "command", "ActivatePresetPtzCommand" },
                 { "presetId", presetId },
-                { "speed", speed.ToString("N1") },
+                { "speed", speed.ToString(CultureInfo.InvariantCulture) },
             };
 
             if (parameters.Count() > 0)
@@ -382,6 +383,7 @@ namespace WaveVMSApi
                                         default:
                                             var http_response = webException.Response as HttpWebResponse;
                                             result.Error = (int)http_response.StatusCode;
+                                            http_response.Close();
                                             break;
                                     }
                             }
@@ -405,6 +407,8 @@ namespace WaveVMSApi
                     {
                         if (timedOut)
                         {
+                            result.Error = (int)WaveHttpResponse.Timeout;
+                            result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                             HttpWebRequest request = (state as HttpWebRequest);
                             if (request != null)
                             {
@@ -412,9 +416,6 @@ namespace WaveVMSApi
                                 // RequestCanceled and leaves the result unchanged.
                                 request.Abort();
                             }
-
-                            result.Error = (int)WaveHttpResponse.Timeout;
-                            result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                             allDone.Set();
                         }
@@ -600,6 +601,7 @@ namespace WaveVMSApi
                                         default:
                                             var http_response = webException.Response as HttpWebResponse;
                                             result.Error = (int)http_response.StatusCode;
+                                            http_response.Close();
                                             break;
                                     }
                             }
@@ -623,6 +625,8 @@ namespace WaveVMSApi
                     {
                         if (timedOut)
                         {
+                            result.Error = (int)WaveHttpResponse.Timeout;
+                            result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                             HttpWebRequest request = (state as HttpWebRequest);
                             if (request != null)
                             {
@@ -630,9 +634,6 @@ namespace WaveVMSApi
                                 // HttpWebRequest timeouts do not cover in asynchronous mode.
                                 request.Abort();
                             }
-
-                            result.Error = (int)WaveHttpResponse.Timeout;
-                            result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                             allDone.Set();
                         }
