@@ -108,6 +108,7 @@ namespace WaveVMSApi
                                       {
                                           HttpWebResponse res = webex.Response as HttpWebResponse;
                                           _result.Error = (int)res.StatusCode;
+                                          res.Close();
                                       }
 
                                   }
@@ -136,16 +137,16 @@ namespace WaveVMSApi
                         // Do this when timeout occured
                         if (timedOut)
                               {
+                          _result.Error = (int)WaveApiResultError.ResultErrorTimeout;
+                          // The message comes from the shared error dictionary, so callers get the
+                          // same text for sync and async timeouts.
+                          _result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         var req = state as HttpWebRequest;
                           if (req != null)
                           {
                                       // Abort the HttpWebRequest.
                                       req.Abort();
                           }
-                          _result.Error = (int)WaveApiResultError.ResultErrorTimeout;
-                          // The message comes from the shared error dictionary, so callers get the
-                          // same text for sync and async timeouts.
-                          _result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                           // Setting the event here releases the waiting caller even though the
                           // aborted request's own callback may still run afterwards.
@@ -353,6 +354,7 @@ namespace WaveVMSApi
                                       {
                                           HttpWebResponse res = webex.Response as HttpWebResponse;
                                           _result.Error = (int)res.StatusCode;
+                                          webex.Response.Close();
                                       }
 
                                   }
@@ -378,14 +380,14 @@ namespace WaveVMSApi
                         // Do this when timeout occured
                         if (timedOut)
                               {
+                          _result.Error = (int)WaveApiResultError.ResultErrorTimeout;
+                          _result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         var req = state as HttpWebRequest;
                           if (req != null)
                           {
                                       // Abort the HttpWebRequest.
                                       req.Abort();
                           }
-                          _result.Error = (int)WaveApiResultError.ResultErrorTimeout;
-                          _result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                           allDone.Set();
                               }
@@ -575,6 +577,7 @@ namespace WaveVMSApi
                                       {
                                           HttpWebResponse res = webex.Response as HttpWebResponse;
                                           _result.Error = (int)res.StatusCode;
+                                          webex.Response.Close();
                                       }
 
                                   }
@@ -600,14 +603,14 @@ namespace WaveVMSApi
                         // Do this when timeout occured
                         if (timedOut)
                               {
+                          _result.Error = (int)WaveApiResultError.ResultErrorTimeout;
+                          _result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         var req = state as HttpWebRequest;
                           if (req != null)
                           {
                                       // Abort the HttpWebRequest.
                                       req.Abort();
                           }
-                          _result.Error = (int)WaveApiResultError.ResultErrorTimeout;
-                          _result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                           allDone.Set();
                               }
@@ -779,6 +782,7 @@ namespace WaveVMSApi
                                       {
                                           HttpWebResponse res = webex.Response as HttpWebResponse;
                                           _result.Error = (int)res.StatusCode;
+                                          webex.Response.Close();
                                       }
 
                                   }
@@ -804,14 +808,14 @@ namespace WaveVMSApi
                         // Do this when timeout occured
                         if (timedOut)
                               {
+                          _result.Error = (int)WaveApiResultError.ResultErrorTimeout;
+                          _result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         var req = state as HttpWebRequest;
                           if (req != null)
                           {
                                       // Abort the HttpWebRequest.
                                       req.Abort();
                           }
-                          _result.Error = (int)WaveApiResultError.ResultErrorTimeout;
-                          _result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                           allDone.Set();
                               }
