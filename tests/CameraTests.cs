@@ -57,10 +57,22 @@ public class CameraTests
         ((IPTZZoomController)camera).Zoom(0.5, ZoomDirectionEnum.PTZ_ZOOM_OUT);
         Assert.True(sent("zSpeed", "-0.5"));
         ((IPTZFocusController)camera).Focus(1, FocusDirectionEnum.PTZ_FOCUS_NEAR);
-        Assert.True(sent("speed", "-1.0"));
+        Assert.True(sent("speed", "-1"));
         ((IPTZVariable)camera).PanTilt(0.5, PanDirectionEnum.PTZ_PAN_RIGHT, 0.5, TiltDirectionEnum.PTZ_TILT_DOWN);
         Assert.True(sent("ySpeed", "-0.5"));
         Assert.Equal("0.5", (string)DeviceState(Ptz)["lastPtzCommand"]["xSpeed"]);
+
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            ((IPTZController)camera).Pan(0.25, PanDirectionEnum.PTZ_PAN_LEFT);
+            Assert.True(sent("xSpeed", "-0.25"));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 
     [Fact]

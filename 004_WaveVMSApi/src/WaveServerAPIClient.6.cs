@@ -124,10 +124,9 @@ namespace WaveVMSApi
 
             keyValues.Add("cameraId", cameraId);
             keyValues.Add("command", "ContinuousFocusPtzCommand");
-            // "N1" gives one decimal in the current culture. For example, 0.25 may become "0.3",
-            // or "0,3" in cultures that use a comma. A value of 1000 gains a group separator, as
-            // in "1,000.0". Values are joined into the query unescaped.
-            keyValues.Add("speed", speed.ToString("N1"));
+            // The speed is written in the invariant culture, so the decimal separator is always
+            // a point and no precision is dropped. Values are joined into the query unescaped.
+            keyValues.Add("speed", speed.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
 
             stringPayload = "";
@@ -208,6 +207,7 @@ namespace WaveVMSApi
                                     // example 404) replaces the ProtocolError status value set
                                     // just above. Only the message keeps the WebException text.
                                     result.Error = (int)response.StatusCode;
+                                    response.Close();
                                 }
                             }
                         }
@@ -239,13 +239,13 @@ namespace WaveVMSApi
                 {
                     if (timedOut)
                     {
+                        result.Error = (int)WaveApiResultError.Timeout;
+                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[ WaveApiResultError.Timeout];
                         var req = state as HttpWebRequest;
                         if (req != null)
                         {
                             req.Abort();
                         }
-                        result.Error = (int)WaveApiResultError.Timeout;
-                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[ WaveApiResultError.Timeout];
                         allDone.Set();
                     }
                 }, request, ConnectionTimeout * 2, true);
@@ -274,7 +274,7 @@ namespace WaveVMSApi
 
             keyValues.Add("cameraId", cameraId);
             keyValues.Add("command", "ContinuousFocusPtzCommand");
-            keyValues.Add("speed", speed.ToString("N1"));
+            keyValues.Add("speed", speed.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
 
             stringPayload = "";
@@ -381,11 +381,11 @@ namespace WaveVMSApi
 
             keyValues.Add("cameraId", cameraId);
             keyValues.Add("command", "ContinuousMovePtzCommand");
-            // The speeds use culture-dependent "N1" formatting with one decimal. For example,
-            // -0.55 may become "-0.6", and the separator follows the current culture.
-            keyValues.Add("xSpeed", xSpeed.ToString("N1"));
-            keyValues.Add("ySpeed", ySpeed.ToString("N1"));
-            keyValues.Add("zSpeed", zSpeed.ToString("N1"));
+            // The speeds are written in the invariant culture, with a decimal point and no
+            // precision dropped.
+            keyValues.Add("xSpeed", xSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            keyValues.Add("ySpeed", ySpeed.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            keyValues.Add("zSpeed", zSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
 
             stringPayload = "";
@@ -452,6 +452,7 @@ namespace WaveVMSApi
                                 {
                                     result.Error = (int)response.StatusCode;
                                 }
+                                webException.Response.Close();
                             }
                         }
                         else
@@ -477,13 +478,13 @@ namespace WaveVMSApi
                 {
                     if (timedOut)
                     {
+                        result.Error = (int)WaveApiResultError.Timeout;
+                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[ WaveApiResultError.Timeout];
                         var req = state as HttpWebRequest;
                         if (req != null)
                         {
                             req.Abort();
                         }
-                        result.Error = (int)WaveApiResultError.Timeout;
-                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[ WaveApiResultError.Timeout];
                         allDone.Set();
                     }
                 }, request, ConnectionTimeout * 2, true);
@@ -511,9 +512,9 @@ namespace WaveVMSApi
 
             keyValues.Add("cameraId", cameraId);
             keyValues.Add("command", "ContinuousMovePtzCommand");
-            keyValues.Add("xSpeed", xSpeed.ToString("N1"));
-            keyValues.Add("ySpeed", ySpeed.ToString("N1"));
-            keyValues.Add("zSpeed", zSpeed.ToString("N1"));
+            keyValues.Add("xSpeed", xSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            keyValues.Add("ySpeed", ySpeed.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            keyValues.Add("zSpeed", zSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
             stringPayload = "";
             if (keyValues.Count() > 0)
@@ -544,11 +545,10 @@ namespace WaveVMSApi
                 client.Timeout = new TimeSpan(0, 0, _ConnectionTimeout / 1000);
 
                 StringContent stringContent = new StringContent("", System.Text.Encoding.UTF8, "application/json");
-                // .Result blocks this thread on the async call. A synchronization-context caller,
-                // such as a UI thread, can deadlock here. Failures arrive wrapped in
-                // AggregateException, so they fall to the general catch, not to the
-                // HttpRequestException or TaskCanceledException handlers.
-                HttpResponseMessage r = client.PostAsync(u.ToString(), stringContent, CancellationTokenSource.Token).Result.EnsureSuccessStatusCode();
+                // The async call runs on the thread pool and this thread blocks until it ends.
+                // GetResult rethrows the original exception, so the HttpRequestException and
+                // TaskCanceledException handlers below still apply.
+                HttpResponseMessage r = Task.Run(() => client.PostAsync(u.ToString(), stringContent, CancellationTokenSource.Token)).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 var header = r.Headers.Server;
                 if (header != null)
                 {
@@ -612,9 +612,9 @@ namespace WaveVMSApi
 
             keyValues.Add("cameraId", cameraId);
             keyValues.Add("command", "ContinuousMovePtzCommand");
-            keyValues.Add("xSpeed", xSpeed.ToString("N1"));
-            keyValues.Add("ySpeed", ySpeed.ToString("N1"));
-            keyValues.Add("zSpeed", zSpeed.ToString("N1"));
+            keyValues.Add("xSpeed", xSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            keyValues.Add("ySpeed", ySpeed.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            keyValues.Add("zSpeed", zSpeed.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
 
             stringPayload = "";
