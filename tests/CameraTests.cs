@@ -98,12 +98,14 @@ public class CameraTests
     public void RecordingAndTaggingSwitchTheRecordingFlagAndLeaveMarkerEvents()
     {
         object camera = Camera();
+        ((IVideoChannelDetails)camera).DisplayText = "Entrance & exit #1";
         var api = new WaveServerAPIClient(Host5, User5, Password5, "Basic", "https");
         Func<string, int> markers = caption => api.getEvents(DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1)).Response.reply.Count(e => e.eventParams.caption == caption && e.eventParams.eventResourceId == Ptz.Trim('{', '}'));
         int started = markers("StartRecording"), stopped = markers("StopRecording");
 
         ((IRecordingControl)camera).StartRecording();
         Assert.True(Eventually(() => (bool)DeviceState(Ptz)["schedule"]["isEnabled"] && markers("StartRecording") == started + 1));
+        Assert.Contains(api.getEvents(DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1)).Response.reply, e => e.eventParams.description == "Entrance & exit #1 StartRecording");
         ((IRecordingControl)camera).StopRecording();
         Assert.True(Eventually(() => !(bool)DeviceState(Ptz)["schedule"]["isEnabled"] && markers("StopRecording") == stopped + 1));
         ((ITagVideoControl)camera).TagVideo(DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);

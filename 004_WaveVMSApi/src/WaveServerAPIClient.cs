@@ -90,6 +90,7 @@ namespace WaveVMSApi
                             // replaces the generic ProtocolError status code. The WebException
                             // message is kept.
                             result.Error = (int)httpResponse.StatusCode;
+                            ex.Response.Close();
                         }
                     }
                     else if (ex.Status != WebExceptionStatus.RequestCanceled)
@@ -110,13 +111,13 @@ namespace WaveVMSApi
                 // nothing is done here.
                 if (timedOut)
                 {
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     var request = state as HttpWebRequest;
                     if (request != null)
                     {
                         request.Abort();
                     }
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     allDone.Set();
                 }
             }), req, ConnectionTimeout * 2, true);
@@ -279,7 +280,7 @@ namespace WaveVMSApi
 
             if (queryParams.Count() > 0)
             {
-                query = query + "?" + String.Join("&", queryParams.Select(x => (x.Key + "=" + x.Value)));
+                query = query + "?" + String.Join("&", queryParams.Select(x => (x.Key + "=" + Uri.EscapeDataString(x.Value))));
             }
 
             var serviceUri = new System.Uri(String.Format("{0}{1}{2}", this.UriScheme, Uri.SchemeDelimiter, this.HostAddress));
@@ -316,20 +317,21 @@ namespace WaveVMSApi
                     // exception's HResult rather than a status code.
                     result.Error = ex.HResult;
                     result.ErrorMessage = ex.Message;
+                    (ex as WebException)?.Response?.Close();
                 }
                 allDone.Set();
             }, req).AsyncWaitHandle, new System.Threading.WaitOrTimerCallback(delegate (object state, bool timedOut) {
                 if (timedOut)
                 {
+                    // Timeouts in this method report the fixed code 1 with a connection message,
+                    // not the Timeout enum value used by getCamerasEx.
+                    result.Error = 1;
+                    result.ErrorMessage = "Unable to connect to the remote server";
                     var request = state as HttpWebRequest;
                     if (request != null)
                     {
                         request.Abort();
                     }
-                    // Timeouts in this method report the fixed code 1 with a connection message,
-                    // not the Timeout enum value used by getCamerasEx.
-                    result.Error = 1;
-                    result.ErrorMessage = "Unable to connect to the remote server";
                     allDone.Set();
                 }
             }), req, ConnectionTimeout * 2, true);
@@ -401,7 +403,7 @@ namespace WaveVMSApi
 
             if (queryParams.Count() > 0)
             {
-                query = query + "?" + String.Join("&", queryParams.Select(x => (x.Key + "=" + x.Value)));
+                query = query + "?" + String.Join("&", queryParams.Select(x => (x.Key + "=" + Uri.EscapeDataString(x.Value))));
             }
 
             var serviceUri = new System.Uri(String.Format("{0}{1}{2}", this.UriScheme, Uri.SchemeDelimiter, this.HostAddress), UriKind.Absolute);
@@ -572,18 +574,19 @@ namespace WaveVMSApi
                             System.Console.WriteLine(ex.ToString());
                             result.Error = ex.HResult;
                             result.ErrorMessage = ex.Message;
+                            (ex as WebException)?.Response?.Close();
                         }
                         allDone.Set();
                     }, request).AsyncWaitHandle, new System.Threading.WaitOrTimerCallback(delegate (object state, bool timedOut) {
                         if (timedOut)
                         {
+                            result.Error = 1;
+                            result.ErrorMessage = "Unable to connect to the remote server";
                             var request1 = state as HttpWebRequest;
                             if (request1 != null)
                             {
                                 request1.Abort();
                             }
-                            result.Error = 1;
-                            result.ErrorMessage = "Unable to connect to the remote server";
                             allDone.Set();
                         }
                     }), request, ConnectionTimeout, true);
@@ -601,13 +604,13 @@ namespace WaveVMSApi
                 // same message.
                 if (timedOut)
                 {
+                    result.Error = 1;
+                    result.ErrorMessage = "Unable to connect to the remote server";
                     var request = state as HttpWebRequest;
                     if (request != null)
                     {
                         request.Abort();
                     }
-                    result.Error = 1;
-                    result.ErrorMessage = "Unable to connect to the remote server";
                     allDone.Set();
                 }
             }), req, ConnectionTimeout, true);
