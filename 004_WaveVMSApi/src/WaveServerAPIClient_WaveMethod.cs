@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -35,12 +36,11 @@ namespace WaveVMSApi
             Dictionary<string, string> param = new Dictionary<string, string>();
             param.Add("cameraId", cameraId);
             param.Add("command", "ContinuousMovePtzCommand");
-            // N1 rounds to one decimal place using the current culture, so 0.46 is sent as "0.5"
-            // and 0.04 as "0.0", which is a stop. Under a culture that uses a decimal comma the
-            // value is sent as "0,5".
-            param.Add("xSpeed", xSpeed.ToString("N1"));
-            param.Add("ySpeed", ySpeed.ToString("N1"));
-            param.Add("zSpeed", zSpeed.ToString("N1"));
+            // The speeds are sent in full precision using the invariant culture, so a decimal
+            // point is always used.
+            param.Add("xSpeed", xSpeed.ToString("R", CultureInfo.InvariantCulture));
+            param.Add("ySpeed", ySpeed.ToString("R", CultureInfo.InvariantCulture));
+            param.Add("zSpeed", zSpeed.ToString("R", CultureInfo.InvariantCulture));
 
             if (param.Count() > 0)
             {
@@ -151,9 +151,8 @@ namespace WaveVMSApi
             param.Add("xPos", xPos.ToString());
             param.Add("yPos", yPos.ToString());
             param.Add("zPos", zPos.ToString());
-            // Like the continuous move, speed is rounded to one decimal, so 0.25 and 0.3 reach the
-            // server as the same multiplier.
-            param.Add("speed", speed.ToString("N1"));
+            // Like the continuous move, speed is written in full precision in the invariant culture.
+            param.Add("speed", speed.ToString(CultureInfo.InvariantCulture));
 
             if (param.Count() > 0)
             {
@@ -214,6 +213,7 @@ namespace WaveVMSApi
                         {
                             HttpWebResponse errorResponse = webEx.Response as HttpWebResponse;
                             result.Error = (int)errorResponse.StatusCode;
+                            errorResponse.Close();
                         }
                     }
                     else if (webEx.Status != WebExceptionStatus.RequestCanceled)
@@ -240,15 +240,15 @@ namespace WaveVMSApi
                 if (timedOut)
                 {
                     HttpWebRequest timedOutRequest = state as HttpWebRequest;
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
+                    allDone.Set();
                     if (timedOutRequest != null)
                     {
                         // Abort makes the pending response callback run with RequestCanceled. That
                         // callback then sets the event again, which has no further effect.
                         timedOutRequest.Abort();
                     }
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
-                    allDone.Set();
                 }
             }, request, ConnectionTimeout * 2, true);
 
@@ -280,9 +280,8 @@ namespace WaveVMSApi
             param.Add("xPos", xPos.ToString());
             param.Add("yPos", yPos.ToString());
             param.Add("zPos", zPos.ToString());
-            // Speed is formatted with N1 under the current culture, so the multiplier is rounded
-            // to one decimal place.
-            param.Add("speed", speed.ToString("N1"));
+            // Speed is written in the invariant culture, as in the continuous move.
+            param.Add("speed", speed.ToString(CultureInfo.InvariantCulture));
 
             if (param.Count() > 0)
             {
@@ -377,13 +376,13 @@ namespace WaveVMSApi
             param.Add("cameraId", cameraId);
             param.Add("command", "CreatePresetPtzCommand");
             // presetId is sent as given, and the summary expects a non-empty UUID chosen by the
-            // caller. presetName is appended unchanged after it.
+            // caller. presetName is appended after it, and each value is escaped.
             param.Add("presetId", presetId);
             param.Add("presetName", presetName);
 
             if (param.Count() > 0)
             {
-                queryParam += "?" + string.Join("&", param.Select(x => x.Key + "=" + x.Value));
+                queryParam += "?" + string.Join("&", param.Select(x => x.Key + "=" + Uri.EscapeDataString(x.Value ?? "")));
             }
 
             Uri wurl = new Uri(string.Format("{0}{1}{2}", this.UriScheme, Uri.SchemeDelimiter, this.HostAddress));
@@ -436,6 +435,7 @@ namespace WaveVMSApi
                         {
                             HttpWebResponse errorResponse = webEx.Response as HttpWebResponse;
                             result.Error = (int)errorResponse.StatusCode;
+                            webEx.Response.Close();
                         }
                     }
                     else if (webEx.Status != WebExceptionStatus.RequestCanceled)
@@ -459,13 +459,13 @@ namespace WaveVMSApi
                 if (timedOut)
                 {
                     HttpWebRequest timedOutRequest = state as HttpWebRequest;
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
+                    allDone.Set();
                     if (timedOutRequest != null)
                     {
                         timedOutRequest.Abort();
                     }
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
-                    allDone.Set();
                 }
             }, request, ConnectionTimeout * 2, true);
 
@@ -499,7 +499,7 @@ namespace WaveVMSApi
 
             if (param.Count() > 0)
             {
-                queryParam += "?" + string.Join("&", param.Select(x => x.Key + "=" + x.Value));
+                queryParam += "?" + string.Join("&", param.Select(x => x.Key + "=" + Uri.EscapeDataString(x.Value ?? "")));
             }
 
             Uri wurl = new Uri(string.Format("{0}{1}{2}", this.UriScheme, Uri.SchemeDelimiter, this.HostAddress), UriKind.Absolute);
@@ -596,7 +596,7 @@ namespace WaveVMSApi
 
             if (param.Count() > 0)
             {
-                queryParam += "?" + string.Join("&", param.Select(x => x.Key + "=" + x.Value));
+                queryParam += "?" + string.Join("&", param.Select(x => x.Key + "=" + Uri.EscapeDataString(x.Value ?? "")));
             }
 
             Uri wurl = new Uri(string.Format("{0}{1}{2}", this.UriScheme, Uri.SchemeDelimiter, this.HostAddress));
@@ -649,6 +649,7 @@ namespace WaveVMSApi
                         {
                             HttpWebResponse errorResponse = webEx.Response as HttpWebResponse;
                             result.Error = (int)errorResponse.StatusCode;
+                            webEx.Response.Close();
                         }
                     }
                     else if (webEx.Status != WebExceptionStatus.RequestCanceled)
@@ -672,13 +673,13 @@ namespace WaveVMSApi
                 if (timedOut)
                 {
                     HttpWebRequest timedOutRequest = state as HttpWebRequest;
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
+                    allDone.Set();
                     if (timedOutRequest != null)
                     {
                         timedOutRequest.Abort();
                     }
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
-                    allDone.Set();
                 }
             }, request, ConnectionTimeout * 2, true);
 
