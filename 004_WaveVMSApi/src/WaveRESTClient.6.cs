@@ -135,6 +135,7 @@ namespace WaveVMSApi
                                     var exResponse = (ex.Response as HttpWebResponse);
                                     _CreateSessionResult.Error = (int)exResponse.StatusCode;
                                     _CreateSessionResult.ErrorMessage = ex.Message;
+                                    ex.Response.Close();
                                 }
                             }
                             else if (ex.Status != WebExceptionStatus.RequestCanceled)
@@ -161,6 +162,11 @@ namespace WaveVMSApi
                         // timedOut will be false.
                         if (timedOut)
                         {
+                            // The timeout branch and the response callback may both write Error
+                            // and set allDone; whichever runs last decides what the caller sees,
+                            // since the result object is shared without locking.
+                            _CreateSessionResult.Error = (int)WaveApiResultError.Timeout;
+                            _CreateSessionResult.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                             // check if state is not null
                             HttpWebRequest wr = state as HttpWebRequest;
                             if (wr != null)
@@ -169,11 +175,6 @@ namespace WaveVMSApi
                                 wr.Abort();
                             }
 
-                            // The timeout branch and the response callback may both write Error
-                            // and set allDone; whichever runs last decides what the caller sees,
-                            // since the result object is shared without locking.
-                            _CreateSessionResult.Error = (int)WaveApiResultError.Timeout;
-                            _CreateSessionResult.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                             allDone.Set();
                         }
                     }), 
@@ -195,6 +196,11 @@ namespace WaveVMSApi
                 // timedOut will be false.
                 if (timedOut)
                 {
+                    // This timer covers only obtaining the request stream; the response phase has
+                    // its own timer registered inside the callback, so the total wait can reach
+                    // about twice ConnectionTimeout.
+                    _CreateSessionResult.Error = (int)WaveApiResultError.Timeout;
+                    _CreateSessionResult.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     // check if state is not null
                     HttpWebRequest wr = state as HttpWebRequest;
                     if (wr != null)
@@ -203,11 +209,6 @@ namespace WaveVMSApi
                         wr.Abort();
                     }
 
-                    // This timer covers only obtaining the request stream; the response phase has
-                    // its own timer registered inside the callback, so the total wait can reach
-                    // about twice ConnectionTimeout.
-                    _CreateSessionResult.Error = (int)WaveApiResultError.Timeout;
-                    _CreateSessionResult.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     allDone.Set();
                 }
             }), 
@@ -279,7 +280,7 @@ namespace WaveVMSApi
                 var content = new StringContent(strbody, Encoding.UTF8, "application/json");
                 // EnsureSuccessStatusCode turns any non-2xx reply into an HttpRequestException
                 // whose message contains the numeric status, which the catch below scans for.
-                var response = client.PostAsync(uriBuilder.ToString(), content).Result.EnsureSuccessStatusCode();
+                var response = client.PostAsync(uriBuilder.ToString(), content).GetAwaiter().GetResult().EnsureSuccessStatusCode();
 
                 // parse the response headers
                 var Server = response.Headers.Server;
@@ -626,6 +627,7 @@ namespace WaveVMSApi
                                     var exResponse = (ex.Response as HttpWebResponse);
                                     _PatchDeviceRecord.Error = (int)exResponse.StatusCode;
                                     _PatchDeviceRecord.ErrorMessage = ex.Message;
+                                    ex.Response.Close();
                                 }
                             }
                             else if (ex.Status != WebExceptionStatus.RequestCanceled)
@@ -648,6 +650,8 @@ namespace WaveVMSApi
                     // timedOut will be false.
                     if (timedOut)
                     {
+            _PatchDeviceRecord.Error = (int)WaveApiResultError.Timeout;
+                        _PatchDeviceRecord.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         // check if state is not null
                         HttpWebRequest wr = state as HttpWebRequest;
                         if (wr != null)
@@ -656,8 +660,6 @@ namespace WaveVMSApi
                             wr.Abort();
                         }
 
-            _PatchDeviceRecord.Error = (int)WaveApiResultError.Timeout;
-                        _PatchDeviceRecord.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         allDone.Set();
                     }
                 }),
@@ -681,6 +683,8 @@ namespace WaveVMSApi
                     // timedOut will be false.
                     if (timedOut)
                     {
+                        _PatchDeviceRecord.Error = (int)WaveApiResultError.Timeout;
+                        _PatchDeviceRecord.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         // check if state is not null
                         HttpWebRequest wr = state as HttpWebRequest;
                         if (wr != null)
@@ -689,8 +693,6 @@ namespace WaveVMSApi
                             wr.Abort();
                         }
 
-                        _PatchDeviceRecord.Error = (int)WaveApiResultError.Timeout;
-                        _PatchDeviceRecord.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         allDone.Set();
                     }
                 }),

@@ -96,6 +96,7 @@ namespace WaveVMSApi
                             {
                                 var webResponse = we.Response as HttpWebResponse;
                                 result.Error = (int)webResponse.StatusCode;
+                                we.Response.Close();
                             }
                         }
                         else if (we.Status != WebExceptionStatus.RequestCanceled)
@@ -119,6 +120,8 @@ namespace WaveVMSApi
                     // and does nothing; the completion callback has set the event.
                     if (timedOut)
                     {
+                        result.Error = (int)WaveApiResultError.Timeout;
+                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         HttpWebRequest webRequest = state as HttpWebRequest;
 
                         if (webRequest != null)
@@ -126,8 +129,6 @@ namespace WaveVMSApi
                             webRequest.Abort();
                         }
 
-                        result.Error = (int)WaveApiResultError.Timeout;
-                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         allDone.Set();
                     }
                 }, request, ConnectionTimeout, true);
@@ -300,6 +301,7 @@ namespace WaveVMSApi
                                         {
                                             var webResponse = we.Response as HttpWebResponse;
                                             result.Error = (int)webResponse.StatusCode;
+                                            we.Response.Close();
                                         }
                                     }
                                     else if (we.Status != WebExceptionStatus.RequestCanceled)
@@ -345,6 +347,8 @@ namespace WaveVMSApi
                 {
                     if (timedOut)
                     {
+                        result.Error = (int)WaveApiResultError.Timeout;
+                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         HttpWebRequest webRequest = state as HttpWebRequest;
 
                         if (webRequest != null)
@@ -352,8 +356,6 @@ namespace WaveVMSApi
                             webRequest.Abort();
                         }
 
-                        result.Error = (int)WaveApiResultError.Timeout;
-                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         allDone.Set();
                     }
                 }, request, ConnectionTimeout, true);
@@ -363,7 +365,7 @@ namespace WaveVMSApi
         }
 
         /// <summary>
-        /// Same request as CreateLayoutRecord, but through HttpClient, and blocking on .Result
+        /// Same request as CreateLayoutRecord, but through HttpClient, and blocking on the task
         /// rather than on a wait handle.
         /// </summary>
         public GetLayoutRecordResult CreateLayoutRecordClient(CreateLayoutDto reqData)
@@ -397,10 +399,9 @@ namespace WaveVMSApi
                 client.Timeout = new TimeSpan(0, 0, (_ConnectionTimeout / 1000));
 
                 var content = new StringContent(reqBody, System.Text.Encoding.UTF8, "application/json");
-                // Blocking on .Result wraps failures in AggregateException. Those reach the
-                // general catch rather than the HttpRequestException or TaskCanceledException
-                // handlers.
-                var response_message = client.PostAsync(uriBuilder.ToString(), content).Result.EnsureSuccessStatusCode();
+                // GetResult blocks without wrapping failures in AggregateException, so the
+                // HttpRequestException and TaskCanceledException handlers below apply.
+                var response_message = client.PostAsync(uriBuilder.ToString(), content).GetAwaiter().GetResult().EnsureSuccessStatusCode();
                 var server_headers = response_message.Headers.Server;
                 if (server_headers != null) result.Server = server_headers.ToString();
                 var response_data = response_message.Content.ReadAsStringAsync().Result;
@@ -576,6 +577,7 @@ namespace WaveVMSApi
                             {
                                 var webResponse = we.Response as HttpWebResponse;
                                 result.Error = (int)webResponse.StatusCode;
+                                we.Response.Close();
                             }
                         }
                         else if (we.Status != WebExceptionStatus.RequestCanceled)
@@ -597,6 +599,8 @@ namespace WaveVMSApi
                 {
                     if (timedOut)
                     {
+                        result.Error = (int)WaveApiResultError.Timeout;
+                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         HttpWebRequest webRequest = state as HttpWebRequest;
 
                         if (webRequest != null)
@@ -604,8 +608,6 @@ namespace WaveVMSApi
                             webRequest.Abort();
                         }
 
-                        result.Error = (int)WaveApiResultError.Timeout;
-                        result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         allDone.Set();
                     }
                 }, request, ConnectionTimeout, true);

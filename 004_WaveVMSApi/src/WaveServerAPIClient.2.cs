@@ -240,6 +240,7 @@ namespace WaveVMSApi
                             var response = e.Response as HttpWebResponse;
                             var status = response.StatusCode;
                             result.Error = (int)response.StatusCode;
+                            e.Response.Close();
                         }
                     }
                     else
@@ -269,14 +270,14 @@ namespace WaveVMSApi
            {
                if (timedOut)
                {
+                   result.Error = (int)WaveApiResultError.Timeout;
+                   result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                    var webRequest = state as WebRequest;
                    if (webRequest != null)
                    {
                        webRequest.Abort();
                    }
 
-                   result.Error = (int)WaveApiResultError.Timeout;
-                   result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                    allDone.Set();
                }
            }), request, ConnectionTimeout * 2, true);
@@ -461,6 +462,7 @@ namespace WaveVMSApi
                             var response = e.Response as HttpWebResponse;
                             var status = response.StatusCode;
                             result.Error = (int)response.StatusCode;
+                            e.Response.Close();
                         }
                     }
                     else
@@ -488,14 +490,14 @@ namespace WaveVMSApi
            {
                if (timedOut)
                {
+                   result.Error = (int)WaveApiResultError.Timeout;
+                   result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                    var webRequest = state as WebRequest;
                    if (webRequest != null)
                    {
                        webRequest.Abort();
                    }
 
-                   result.Error = (int)WaveApiResultError.Timeout;
-                   result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                    allDone.Set();
                }
            }), request, ConnectionTimeout * 2, true);

@@ -78,6 +78,7 @@ namespace WaveVMSApi
                             var statusCode = response.StatusCode;
 
                             result.Error = (int)response.StatusCode;
+                            innerEx.Response.Close();
                         }
                     }
                     else if (innerEx.Status != WebExceptionStatus.RequestCanceled)
@@ -101,12 +102,11 @@ namespace WaveVMSApi
                 // Only the timeout path may touch the result here.
                 if (timedOut)
                 {
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     var innerRequest = state as HttpWebRequest;
                     if (innerRequest != null)
                         innerRequest.Abort();
-
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                     allDone.Set();
                 }
@@ -257,6 +257,7 @@ namespace WaveVMSApi
                             var statusCode = response.StatusCode;
 
                             result.Error = (int)response.StatusCode;
+                            innerEx.Response.Close();
                         }
                     }
                     else if (innerEx.Status != WebExceptionStatus.RequestCanceled)
@@ -276,12 +277,11 @@ namespace WaveVMSApi
             {
                 if (timedOut)
                 {
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     var innerRequest = state as HttpWebRequest;
                     if (innerRequest != null)
                         innerRequest.Abort();
-
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                     allDone.Set();
                 }
@@ -393,9 +393,8 @@ namespace WaveVMSApi
             Dictionary<string, string> Params = new Dictionary<string, string>();
             Params.Add("cameraId", cameraId);
             Params.Add("command", "ContinuousFocusPtzCommand");
-            // "N1" with the invariant culture always uses a dot and one decimal, so 0.25 becomes
-            // "0.3". It also adds group separators, so 1234.5 becomes "1,234.5".
-            Params.Add("speed", speed.ToString("N1", CultureInfo.InvariantCulture));
+            // The invariant culture always uses a dot, and no precision is dropped.
+            Params.Add("speed", speed.ToString(CultureInfo.InvariantCulture));
 
             // Params always holds entries here, so the query string is always appended.
             if (Params.Count() > 0)
@@ -464,6 +463,7 @@ namespace WaveVMSApi
                             var statusCode = response.StatusCode;
 
                             result.Error = (int)response.StatusCode;
+                            innerEx.Response.Close();
                         }
                     }
                     else if (innerEx.Status != WebExceptionStatus.RequestCanceled)
@@ -483,12 +483,11 @@ namespace WaveVMSApi
             {
                 if (timedOut)
                 {
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     var innerRequest = state as HttpWebRequest;
                     if (innerRequest != null)
                         innerRequest.Abort();
-
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                     allDone.Set();
                 }
@@ -516,7 +515,7 @@ namespace WaveVMSApi
             Dictionary<string, string> Params = new Dictionary<string, string>();
             Params.Add("cameraId", cameraId);
             Params.Add("command", "ContinuousFocusPtzCommand");
-            Params.Add("speed", speed.ToString("N1", CultureInfo.InvariantCulture));
+            Params.Add("speed", speed.ToString(CultureInfo.InvariantCulture));
 
             if (Params.Count() > 0)
             {
@@ -594,8 +593,8 @@ namespace WaveVMSApi
         }
 
         /// <summary>
-        /// Sends ContinuousMovePtzCommand with pan, tilt and zoom speeds, each formatted to one
-        /// decimal. The timeout, auth and error mapping are the same as ContinuousFocusPtz.
+        /// Sends ContinuousMovePtzCommand with pan, tilt and zoom speeds in the invariant
+        /// culture. The timeout, auth and error mapping are the same as ContinuousFocusPtz.
         /// </summary>
         public WaveResult ContinuousMovePtz(string cameraId, double xSpeed, double ySpeed, double zSpeed)
         {
@@ -608,11 +607,10 @@ namespace WaveVMSApi
             Dictionary<string, string> Params = new Dictionary<string, string>();
             Params.Add("cameraId", cameraId);
             Params.Add("command", "ContinuousMovePtzCommand");
-            // Each speed is rounded to one decimal before sending, so 0.04 is sent as "0.0", which
-            // is a zero speed.
-            Params.Add("xSpeed", xSpeed.ToString("N1", CultureInfo.InvariantCulture));
-            Params.Add("ySpeed", ySpeed.ToString("N1", CultureInfo.InvariantCulture));
-            Params.Add("zSpeed", zSpeed.ToString("N1", CultureInfo.InvariantCulture));
+            // Each speed is sent in full precision, so 0.04 stays a slow move.
+            Params.Add("xSpeed", xSpeed.ToString(CultureInfo.InvariantCulture));
+            Params.Add("ySpeed", ySpeed.ToString(CultureInfo.InvariantCulture));
+            Params.Add("zSpeed", zSpeed.ToString(CultureInfo.InvariantCulture));
 
             if (Params.Count() > 0)
             {
@@ -670,6 +668,7 @@ namespace WaveVMSApi
                             var statusCode = response.StatusCode;
 
                             result.Error = (int)response.StatusCode;
+                            innerEx.Response.Close();
                         }
                     }
                     else if (innerEx.Status != WebExceptionStatus.RequestCanceled)
@@ -689,12 +688,11 @@ namespace WaveVMSApi
             {
                 if (timedOut)
                 {
+                    result.Error = (int)WaveApiResultError.Timeout;
+                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                     var innerRequest = state as HttpWebRequest;
                     if (innerRequest != null)
                         innerRequest.Abort();
-
-                    result.Error = (int)WaveApiResultError.Timeout;
-                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
 
                     allDone.Set();
                 }

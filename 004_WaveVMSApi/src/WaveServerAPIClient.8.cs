@@ -21,7 +21,7 @@ namespace WaveVMSApi
                 { "cameraId", cameraId },
                 { "command", "ActivatePresetPtzCommand" },
                 { "presetId", presetId },
-                { "speed", speed.ToString("N1") },
+                { "speed", speed.ToString(System.Globalization.CultureInfo.InvariantCulture) },
             });
         }
 
@@ -63,7 +63,7 @@ namespace WaveVMSApi
         private WaveResult postPtzCommand(Dictionary<string, string> keyValues)
         {
             WaveResult result = new WaveResult();
-            string stringPayload = $"?{string.Join("&", keyValues.Select(x => x.Key + "=" + x.Value))}";
+            string stringPayload = $"?{string.Join("&", keyValues.Select(x => x.Key + "=" + Uri.EscapeDataString(x.Value ?? "")))}";
             Uri baseUri = new Uri($"{UriScheme}{Uri.SchemeDelimiter}{HostAddress}", UriKind.Absolute);
             UriBuilder u = new UriBuilder(new Uri(baseUri, new Uri("api/ptz" + stringPayload, UriKind.Relative)));
 
