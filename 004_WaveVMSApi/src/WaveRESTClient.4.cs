@@ -97,7 +97,7 @@ namespace WaveVMSApi
             {
                 // HttpClient reports its own timeout as a TaskCanceledException, so it is mapped
                 // to code 14 with the shared Timeout message.
-                result.Error = 14;
+                result.Error = (int)WaveApiResultError.Timeout;
                 result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
             }
             catch (Exception e)
@@ -181,7 +181,7 @@ namespace WaveVMSApi
             {
                 // Code 14 is the timeout code used by every method in this class, including the
                 // HttpWebRequest wait timer.
-                result.Error = 14;
+                result.Error = (int)WaveApiResultError.Timeout;
                 result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
             }
             catch (Exception e)
@@ -287,7 +287,7 @@ namespace WaveVMSApi
                     {
                         // Code 16 marks any failure other than a WebException, such as a JSON
                         // parse error.
-                        result.Error = 16;
+                        result.Error = (int)WaveApiResultError.UnknownError;
                         result.ErrorMessage = ex.Message;
                     }
                     // Signal the waiting thread.
@@ -306,7 +306,7 @@ namespace WaveVMSApi
                     {
                         // The timeout result is written before Set, so the waiting thread sees
                         // code 14 once it wakes.
-                        result.Error = 14;
+                        result.Error = (int)WaveApiResultError.Timeout;
                         result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         HttpWebRequest requestState = state as HttpWebRequest;
                         if (requestState != null)
@@ -389,7 +389,7 @@ namespace WaveVMSApi
             }
             catch (TaskCanceledException)
             {
-                result.Error = 14;
+                result.Error = (int)WaveApiResultError.Timeout;
                 result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
             }
             catch (Exception e)
@@ -469,7 +469,7 @@ namespace WaveVMSApi
             }
             catch (TaskCanceledException)
             {
-                result.Error = 14;
+                result.Error = (int)WaveApiResultError.Timeout;
                 result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
             }
             catch (Exception e)
@@ -566,7 +566,7 @@ namespace WaveVMSApi
                     }
                     catch (Exception ex)
                     {
-                        result.Error = 16;
+                        result.Error = (int)WaveApiResultError.UnknownError;
                         result.ErrorMessage = ex.Message;
                     }
                     // Signal the waiting thread.
@@ -582,7 +582,7 @@ namespace WaveVMSApi
                     // request's wait handle is signalled first.
                     if (timedOut)
                     {
-                        result.Error = 14;
+                        result.Error = (int)WaveApiResultError.Timeout;
                         result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                         HttpWebRequest requestState = state as HttpWebRequest;
                         if (requestState != null)
@@ -666,7 +666,7 @@ namespace WaveVMSApi
             }
             catch (TaskCanceledException)
             {
-                result.Error = 14;
+                result.Error = (int)WaveApiResultError.Timeout;
                 result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
             }
             catch (Exception e)

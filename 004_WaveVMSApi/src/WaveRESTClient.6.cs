@@ -327,13 +327,13 @@ namespace WaveVMSApi
             {
                 wResult.Error = (int)WaveApiResultError.GenericFailure;
                 wResult.ErrorMessage = exc.Message;
-                if ((exc as Exception).InnerException != null)
+                if (exc.InnerException != null)
                 {
                     wResult.ErrorMessage = wResult.ErrorMessage + System.Environment.NewLine + exc.InnerException.Message;
                 }
                 // Inner exceptions up to two levels deep are appended because socket and TLS
                 // failures are often wrapped inside the outer message.
-                if ((exc as Exception).InnerException?.InnerException != null)
+                if (exc.InnerException?.InnerException != null)
                 {
                     wResult.ErrorMessage = wResult.ErrorMessage + System.Environment.NewLine + exc.InnerException.InnerException.Message;
                 }
