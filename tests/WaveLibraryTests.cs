@@ -83,10 +83,12 @@ public class WaveLibraryTests
         WaveServerAPIClient api = Api();
         string stamp = DateTime.UtcNow.ToString("s") + "Z";
         Assert.Equal("0", api.getCreateEventAsync(new CreateEventRequest { caption = "Get", timestamp = stamp }).Result.Response.error);
-        Assert.Equal(0, api.postCreateEventAsync(new CreateEventRequest { caption = "Post", timestamp = stamp }).Result.Error);
+        Assert.Equal(0, api.postCreateEventAsync(new CreateEventRequest { caption = "Post \"A\"", timestamp = stamp }).Result.Error);
+        Assert.Equal(0, api.postCreateEvent(new CreateEventRequest { caption = "Post", description = @"C:\clips", timestamp = stamp }).Error);
         var log = api.getEvents(DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         Assert.Contains(log.Response.reply, e => e.eventParams.caption == "Get");
-        Assert.Contains(log.Response.reply, e => e.eventParams.caption == "Post");
+        Assert.Contains(log.Response.reply, e => e.eventParams.caption == "Post \"A\"");
+        Assert.Contains(log.Response.reply, e => e.eventParams.description == @"C:\clips");
         var wrongPassword = new WaveServerAPIClient(Host5, User5, "wrong", "Basic", "https");
         Assert.NotEqual(0, wrongPassword.postCreateEvent(new CreateEventRequest { caption = "Refused", timestamp = stamp }).Error);
 

@@ -322,6 +322,8 @@ namespace WaveVMSApi
                             {
                                 if (timedOut1)
                                 {
+                                    result.Error = (int)WaveApiResultError.Timeout;
+                                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                                     HttpWebRequest webRequest1 = state1 as HttpWebRequest;
 
                                     if (webRequest1 != null)
@@ -329,8 +331,6 @@ namespace WaveVMSApi
                                         webRequest1.Abort();
                                     }
 
-                                    result.Error = (int)WaveApiResultError.Timeout;
-                                    result.ErrorMessage = WaveApiResultErrorDictionary.GetInstance()[WaveApiResultError.Timeout];
                                     allDone.Set();
                                 }
                             }, myRequest, ConnectionTimeout, true);

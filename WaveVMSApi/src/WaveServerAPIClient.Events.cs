@@ -41,9 +41,9 @@ namespace WaveVMSApi
             Dictionary<string, string> reqData2 = new Dictionary<string, string>();
             if (!string.IsNullOrWhiteSpace(reqData.event_type))
             {
-                // Each text field is placed between double quotes just as it is, with no JSON
-                // escaping. Fields that are null, empty or whitespace are left out of the body
-                // entirely.
+                // Each text field is placed between double quotes just as it is; only the caption
+                // and the description are JSON-escaped. Fields that are null, empty or whitespace
+                // are left out of the body entirely.
                 reqData2.Add("event_type", string.Format("\"{0}\"", reqData.event_type));
             }
             if (!string.IsNullOrWhiteSpace(reqData.eventResourceId))
@@ -60,11 +60,11 @@ namespace WaveVMSApi
             }
             if (!string.IsNullOrWhiteSpace(reqData.caption))
             {
-                reqData2.Add("caption", string.Format("\"{0}\"", reqData.caption));
+                reqData2.Add("caption", Newtonsoft.Json.JsonConvert.ToString(reqData.caption));
             }
             if (!string.IsNullOrWhiteSpace(reqData.description))
             {
-                reqData2.Add("description", string.Format("\"{0}\"", reqData.description));
+                reqData2.Add("description", Newtonsoft.Json.JsonConvert.ToString(reqData.description));
             }
             if (!string.IsNullOrWhiteSpace(reqData.metadata))
             {

@@ -469,8 +469,8 @@ namespace WaveVMSApi
             var parms = new Dictionary<string, string>();
             if (!String.IsNullOrWhiteSpace(reqData.event_type))
             {
-                // Each value is wrapped in quotes exactly as given. Text containing a quote or a
-                // backslash must already be JSON-escaped by the caller.
+                // Each value is wrapped in quotes exactly as given; only the caption and the
+                // description are JSON-escaped.
                 parms.Add("event_type", String.Format("\"{0}\"", reqData.event_type));
             }
             if (!String.IsNullOrWhiteSpace(reqData.eventResourceId))
@@ -487,11 +487,11 @@ namespace WaveVMSApi
             }
             if (!String.IsNullOrWhiteSpace(reqData.caption))
             {
-                parms.Add("caption", String.Format("\"{0}\"", reqData.caption));
+                parms.Add("caption", Newtonsoft.Json.JsonConvert.ToString(reqData.caption));
             }
             if (!String.IsNullOrWhiteSpace(reqData.description))
             {
-                parms.Add("description", String.Format("\"{0}\"", reqData.description));
+                parms.Add("description", Newtonsoft.Json.JsonConvert.ToString(reqData.description));
             }
             if (!String.IsNullOrWhiteSpace(reqData.metadata))
             {
