@@ -60,11 +60,11 @@ namespace WaveVMSApi
             }
             if (!string.IsNullOrWhiteSpace(reqData.caption))
             {
-                reqData2.Add("caption", Newtonsoft.Json.JsonConvert.ToString(reqData.caption));
+                reqData2.Add("caption", Utility.ToJson(reqData.caption));
             }
             if (!string.IsNullOrWhiteSpace(reqData.description))
             {
-                reqData2.Add("description", Newtonsoft.Json.JsonConvert.ToString(reqData.description));
+                reqData2.Add("description", Utility.ToJson(reqData.description));
             }
             if (!string.IsNullOrWhiteSpace(reqData.metadata))
             {

@@ -487,11 +487,11 @@ namespace WaveVMSApi
             }
             if (!String.IsNullOrWhiteSpace(reqData.caption))
             {
-                parms.Add("caption", Newtonsoft.Json.JsonConvert.ToString(reqData.caption));
+                parms.Add("caption", Utility.ToJson(reqData.caption));
             }
             if (!String.IsNullOrWhiteSpace(reqData.description))
             {
-                parms.Add("description", Newtonsoft.Json.JsonConvert.ToString(reqData.description));
+                parms.Add("description", Utility.ToJson(reqData.description));
             }
             if (!String.IsNullOrWhiteSpace(reqData.metadata))
             {
